@@ -9,7 +9,7 @@ using MelbeFen.Controller;
 using MelbeFen.Graphics.Particle;
 using MelbeFen.Graphics.Primitive;
 using MelbeFen.Map;
-using MelbeFen.Math; 
+using static MelbeFen.Math;
 
 public class CharaBase : DollObject
 {
@@ -121,9 +121,9 @@ public class CharaBase : DollObject
                     mInput.setKey( Keyboard.Key.Right, KeyCode.L );
                     mInput.setKey( Keyboard.Key.Up, KeyCode.I );
                     mInput.setKey( Keyboard.Key.Down, KeyCode.K );
-                    mInput.setKey( Keyboard.Key.P, KeyCode.T );
-                    mInput.setKey( Keyboard.Key.K, KeyCode.Y );
-                    mInput.setKey( Keyboard.Key.S, KeyCode.U );
+                    mInput.setKey( Keyboard.Key.Z, KeyCode.T );
+                    mInput.setKey( Keyboard.Key.X, KeyCode.Y );
+                    mInput.setKey( Keyboard.Key.C, KeyCode.U );
                 }
                 break;
         }
@@ -1354,9 +1354,9 @@ public class CharaBase : DollObject
                 || mInput.isTrig( Keyboard.Key.Right )
                 || mInput.isTrig( Keyboard.Key.Up )
                 || mInput.isTrig( Keyboard.Key.Down )
-                || mInput.isTrig( Keyboard.Key.P )
-                || mInput.isTrig( Keyboard.Key.K )
-                || mInput.isTrig( Keyboard.Key.S ) )
+                || mInput.isTrig( Keyboard.Key.Z )
+                || mInput.isTrig( Keyboard.Key.X )
+                || mInput.isTrig( Keyboard.Key.C ) )
                 {
                     BindCount++;
                 }
@@ -1531,9 +1531,9 @@ public class CharaBase : DollObject
                     IsKeyFront = true;
                 }
             }
-            IsKeyPunch = mInput.isTrig( Keyboard.Key.P );
-            IsKeyKick = mInput.isTrig( Keyboard.Key.K );
-            IsKeyParry = mInput.isOn( Keyboard.Key.S );
+            IsKeyPunch = mInput.isTrig( Keyboard.Key.Z );
+            IsKeyKick = mInput.isTrig( Keyboard.Key.X );
+            IsKeyParry = mInput.isOn( Keyboard.Key.C );
         }
 
         // Parry stun overrides all input, CPU or player, after it has been read.

@@ -1,7 +1,7 @@
 using MelbeFen;
 using MelbeFen.Graphics;
 using MelbeFen.Graphics.Particle;
-using MelbeFen.Math;
+using static MelbeFen.Math;
 using UnityEngine;
 
 /// <summary>

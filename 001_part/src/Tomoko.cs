@@ -4,7 +4,7 @@ using MelbeFen;
 using MelbeFen.ToolBase;
 using UnityEngine;
 using MelbeFen.Graphics.Particle;
-using MelbeFen.Math;
+using static MelbeFen.Math;
 using MelbeFen.Graphics;
 
 public class Tomoko : CharaBase
@@ -232,7 +232,7 @@ public class Tomoko : CharaBase
 			float	rate		=	0.075f;
 			float	angle		=	1.0f;
 			DownState	CurState	=	CurrentDownState;
-			if( CurState != DownState.Non )
+			if( CurState != DownState.None )
 			{
 				rate	=	0.15f;
 				angle	=	2.0f;

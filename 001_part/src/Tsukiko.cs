@@ -243,7 +243,7 @@ public class Tsukiko : CharaBase
             Gravity = new MelbeFen.Math.MinMaxFloat(0),
             Order = new MelbeFen.Math.MinMaxFloat(10000),
             ColorFromTo = new MelbeFen.Math.MinMaxColor(new Color(0, 1, 1, 1), Color.clear),
-            ShaderType = ShaderMgr.ShaderTypeId.Addition
+            ShaderType = ShaderMgr.ShaderTypeId.Add
         }, 1);
 
         base.parryCallback_(kind);
@@ -275,7 +275,7 @@ public class Tsukiko : CharaBase
             Gravity = new MelbeFen.Math.MinMaxFloat(0),
             Order = new MelbeFen.Math.MinMaxFloat(10000),
             ColorFromTo = new MelbeFen.Math.MinMaxColor(new Color(1, 1, 1, 0.4f), Color.clear),
-            ShaderType = ShaderMgr.ShaderTypeId.Addition
+            ShaderType = ShaderMgr.ShaderTypeId.Add
         }, 1);
 
         base.guardCallback_(kind);

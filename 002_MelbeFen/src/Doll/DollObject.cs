@@ -785,7 +785,7 @@ namespace MelbeFen.Doll
 		}
 
 		// モーション変更
-		public void changeMotion(string mot_name, int key, float step, bool is_force = false)
+		public void changeMotion(string mot_name, int key, float step = 0, bool is_force = false)
 		{
 			int idx = -1;
 			if (mMotionDictionary.TryGetValue(mot_name, out idx))
@@ -821,7 +821,7 @@ namespace MelbeFen.Doll
 		}
 
 		// 人型オブジェクト専用のモーション変更
-		public bool changeOtherMotion(string mot_name, int key, float step, bool is_force = false)
+		public bool changeOtherMotion(string mot_name, int key = 0, float step = 0, bool is_force = false)
 		{
 			if (this.CurrentMotionName != mot_name && !this.IsChangingMotion)
 			{

@@ -272,7 +272,7 @@ namespace MelbeFen.Doll.Motion
                                 mPartsData.Clear();
 
                                 // 一応人形データも足りないパーツがあったら増やす
-                                int parts_num = Math.Max(PartsNum, parts);
+                                int parts_num = System.Math.Max(PartsNum, parts);
                                 for(int i = 0; i< parts_num; i++)
                                 {
                                     mPartsData.Add(new List<PartData>());

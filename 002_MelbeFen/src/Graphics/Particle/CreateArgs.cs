@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using MelbeFen.Graphics;
-using Math = MelbeFen.Utility.Math;
+using Math = MelbeFen.Math;
 
 namespace MelbeFen.Graphics.Particle
 {

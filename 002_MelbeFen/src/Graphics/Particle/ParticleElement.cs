@@ -3,7 +3,7 @@ using UnityEngine;
 using MelbeFen.Object;
 using MelbeFen.Collision;
 using MelbeFen.Graphics;
-using Math = MelbeFen.Utility.Math;
+using Math = MelbeFen.Math;
 
 namespace MelbeFen.Graphics.Particle
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using MelbeFen.Object;
 using MelbeFen.Graphics;
-using Math = MelbeFen.Utility.Math;
+using Math = MelbeFen.Math;
 
 namespace MelbeFen.Graphics.Particle
 {
