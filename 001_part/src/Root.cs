@@ -30,7 +30,10 @@ public class Root : MonoBehaviour
 		QualitySettings.vSyncCount = 0;
 		// Fixed 30 fps; hit-stop and camera easing count frames.
 		UnityEngine.Application.targetFrameRate = 30;
-		DollObject dollObject = null;
+		DollObject.Regist("TemplateDoll", typeof(TemplateDoll));
+		// -edit <DollName>: open the doll editor on a doll of that name.
+		int edit = System.Array.IndexOf(System.Environment.GetCommandLineArgs(), "-edit");
+		DollObject dollObject = edit < 0 ? null : DollObject.Create(System.Environment.GetCommandLineArgs()[edit + 1]).GetComponent<DollObject>();
 		GameObject gameObject = new GameObject();
 		mChara1 = gameObject.AddComponent<Tsukiko>();
 		mChara1.setPlayer(0);

@@ -16,7 +16,7 @@ namespace MelbeFen.Doll.Motion
     {
         public List<EventData> EventList { get; private set; } = new List<EventData>();
 
-        public string Path { get; set; } = "";
+        public string Path { get; set; }
         public string Name { get; set; } = "";
         private List<BaseData> mBaseData = new List<BaseData>();
 
@@ -615,7 +615,7 @@ namespace MelbeFen.Doll.Motion
                     }
 
                     PartData template_data_partdata = null;
-                    if (template_data != null)
+                    if (template_data != null && parts_i < template_data.getPartsNum())
                     {
                         int key_length = template_data.getKeyLength();
                         // Uses the same wrapping as setPartDefualtValue_, so the saved difference

@@ -1,0 +1,27 @@
+using UnityEngine;
+
+namespace MelbeFen.ToolBase
+{
+	/// <summary>
+	/// bool値入力
+	/// </summary>
+	public class CheckBox : InputBase<bool>
+	{
+		private string mLabel;
+
+		public CheckBox(string label)
+		{
+			mLabel = label;
+		}
+
+		protected override bool isEqual(bool a, bool b)
+		{
+			return a == b;
+		}
+
+		public override bool calcGUI()
+		{
+			return GUI.Toggle(mRect, mValue, mLabel);
+		}
+	}
+}

@@ -1,0 +1,157 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using MelbeFen.File;
+using MelbeFen.Graphics.Particle;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+using M = MelbeFen.Math;
+
+namespace Tests
+{
+	[Collection("Player")]
+	public class CoreTests
+	{
+		static string RepoRoot([CallerFilePath] string file = "") => Path.GetDirectoryName(Path.GetDirectoryName(file));
+
+		static string Temp(string name) => Path.Combine(Path.GetTempPath(), "core_" + name);
+
+		static string SaveLoadSave(string src, string name)
+		{
+			var a = new RawData(); a.load(src); a.save(Temp(name + "1"));
+			var b = new RawData(); b.load(Temp(name + "1")); b.save(Temp(name + "2"));
+			return File.ReadAllText(Temp(name + "2"));
+		}
+
+		[Fact]
+		public void RawDataKeepsNodesOrderAndValueKindsThroughLoadAndSave()
+		{
+			var data = new RawData();
+			var info = new RawData.Node("CharaInfo");
+			info.addChild("Name", "Tsukiko");
+			data.addNode(info);
+			var parts = new RawData.Node("PartsList");
+			parts.addChild("Count", 2);
+			foreach (var n in new[] { "Head", "Neck" })
+			{
+				var p = new RawData.Node("PartInfo");
+				p.addChild("Name", n);
+				p.addChild("ParentOffsetRate", 0.25f);
+				p.addChild("IsBaseDoll", n == "Neck");
+				p.addChild("Center", new Vector2(1.5f, -2f));
+				parts.addChild(p);
+			}
+			data.addNode(parts);
+			var part = new RawData.Node("Part");
+			part.setValue("Head");
+			part.addChild("Angle", -30f);
+			data.addNode(part);
+			data.save(Temp("doll.dat"));
+
+			var text = SaveLoadSave(Temp("doll.dat"), "doll");
+			Assert.Equal(File.ReadAllText(Temp("doll.dat")), text);
+
+			var back = new RawData();
+			back.load(Temp("doll2"));
+			var top = back.getNode();
+			Assert.Equal(new[] { "CharaInfo", "PartsList", "Part" }, top.Select(n => n.Name));
+			Assert.Equal("Tsukiko", top[0].getChild()[0].getValue<string>());
+			var list = top[1].getChild();
+			Assert.Equal(2, list[0].getValue<int>());
+			Assert.Equal(new[] { "Head", "Neck" }, list.Skip(1).Select(p => p.getChild()[0].getValue<string>()));
+			Assert.Equal(0.25f, list[2].getChild()[1].getValue<float>());
+			Assert.False(list[1].getChild()[2].getValue<bool>());
+			Assert.True(list[2].getChild()[2].getValue<bool>());
+			Assert.Equal(new Vector2(1.5f, -2f), list[2].getChild()[3].getValue<Vector2>());
+			Assert.Equal("Head", top[2].getValue<string>());
+			Assert.Equal(-30f, top[2].getChild()[0].getValue<float>());
+			Assert.Null(top[1].getValue<string>());
+		}
+
+		[Fact]
+		public void RealDollFileReadsBackToTheSameNodes()
+		{
+			var path = Path.Combine(RepoRoot(), "data/Doll/Tsukiko/chara.dat");
+			Assert.True(File.Exists(path));
+			var text = SaveLoadSave(path, "tsukiko");
+			Assert.True(JToken.DeepEquals(JToken.Parse(File.ReadAllText(path)), JToken.Parse(text)));
+		}
+
+		[Fact]
+		public void BinaryDataReadsBackWhatItWrote()
+		{
+			var bin = new BinaryData();
+			bin.writeUnSigned1byte(200);
+			bin.writeUnSigned2byte(0xFFFE);
+			bin.writeUnSigned4byte(-5);
+			bin.writeUnSigned4byte(123456);
+			bin.writeString("月子 abc");
+			bin.writeUnSigned1byte(0x7F);
+			bin.save(Temp("bin"));
+
+			var r = new BinaryData(Temp("bin"));
+			Assert.Equal(1 + 2 + 4 + 4 + 2 + 10 + 1, r.ByteSize);
+			Assert.Equal(200, r.readUnSigned1byte());
+			Assert.Equal(-2, r.readSigned2byte());
+			Assert.Equal(-5, r.readSigned4byte());
+			Assert.Equal(123456u, r.readUnSigned4byte());
+			Assert.Equal("月子 abc", r.readString());
+			Assert.False(r.IsEOF);
+			Assert.Equal(0x7F, r.readSigned1byte());
+			Assert.True(r.IsEOF);
+			Assert.Equal(0xFF, r.readUnSigned1byte());
+		}
+
+		[Fact]
+		public void MinMaxValuesRunFromMinToMax()
+		{
+			var f = new M.MinMaxFloat(0.5f, 0.2f);
+			Assert.Equal(0.5f, f.getValue(0f));
+			Assert.Equal(0.2f, f.getValue(1f));
+			var v = f.getValue();
+			Assert.InRange(v, 0.2f, 0.5f);
+			var c = new M.MinMaxColor(new Color(1, 0, 0, 1), new Color(0, 1, 0, 0));
+			Assert.Equal(new Color(1, 0, 0, 1), c.getValue(0f));
+			Assert.Equal(new Color(0, 1, 0, 0), c.getValue(1f));
+			var s = new M.MinMaxVector3(new Vector3(1, 2), new Vector3(2, 4)).getValueKeepScale();
+			Assert.Equal(s.x - 1, (s.y - 2) / 2, 4);
+		}
+
+		[Fact]
+		public void CrossPointOfCrossingLines()
+		{
+			var p = Vector3.zero;
+			M.getCrossPoint(ref p, new Vector3(0, 0), new Vector3(10, 10), new Vector3(0, 10), new Vector3(10, 0));
+			Assert.Equal(new Vector3(5, 5), p);
+			M.getCrossPoint(ref p, new Vector3(2, 0), new Vector3(2, 1), new Vector3(0, 3), new Vector3(1, 3));
+			Assert.Equal(new Vector3(2, 3), p);
+		}
+
+		static int ActiveParticles() => Object.FindObjectsOfType<ParticleElement>().Length;
+
+		[Fact]
+		public void EmittedParticleLivesForItsLifeThenFreesItsElement()
+		{
+			Directory.SetCurrentDirectory(RepoRoot());
+			Player.Reset();
+			// the pool is static: drop elements of earlier scenes
+			var pool = typeof(ParticleMgr).GetField("mParticle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			((System.Collections.IList)pool.GetValue(null)).Clear();
+			ParticleMgr.registImageInfo(new ParticleMgr.ImageInfo("Circle.spr", 1, new Vector2(16, 16)));
+			ParticleMgr.Initialize();
+			Player.Frame("");
+			Assert.Equal(0, ActiveParticles());
+
+			var args = new CreateArgs { ImageIndex = 0, Life = new M.MinMaxFloat(5f) };
+			ParticleMgr.Emit(args);
+			for (int i = 0; i < 5; ++i) { Player.Frame(""); }
+			Assert.Equal(1, ActiveParticles());
+			for (int i = 0; i < 3; ++i) { Player.Frame(""); }
+			Assert.Equal(0, ActiveParticles());
+
+			ParticleMgr.Emit(args);
+			Assert.Equal(1, ActiveParticles());
+		}
+	}
+}
