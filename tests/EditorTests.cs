@@ -31,6 +31,7 @@ namespace Tests
 			}
 			Directory.SetCurrentDirectory(dir);
 			Player.Reset();
+			CameraSetting.Zoom = 1f;
 			new GameObject("Framework").AddComponent<Framework>();
 			DollObject.Regist("TemplateDoll", typeof(TemplateDoll));
 		}

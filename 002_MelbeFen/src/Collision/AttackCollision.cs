@@ -37,6 +37,25 @@ namespace MelbeFen.Collision
             this.Id = sCollisionId++;    // 識別ID
         }
 
+        /** 追従している部品 */
+        private Doll.Parts mPart;
+
+        /** 部品に追従させる */
+        public void regist(Doll.Parts part)
+        {
+            this.mPart = part;
+            this.Parent = part.gameObject;
+            part.UpdateCallBack += this.update;
+        }
+
+        /** 追従をやめる */
+        public void unregist()
+        {
+            this.mPart.UpdateCallBack -= this.update;
+            this.mPart = null;
+            this.Parent = null;
+        }
+
         /** デバッグ描画 */
         public override void debugDraw_()
         {
