@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using MelbeFen.File;
 using MelbeFen.Graphics.Particle;
 using Newtonsoft.Json.Linq;
@@ -13,8 +12,6 @@ namespace Tests
 	[Collection("Player")]
 	public class CoreTests
 	{
-		static string RepoRoot([CallerFilePath] string file = "") => Path.GetDirectoryName(Path.GetDirectoryName(file));
-
 		static string Temp(string name) => Path.Combine(Path.GetTempPath(), "core_" + name);
 
 		static string SaveLoadSave(string src, string name)
@@ -72,7 +69,7 @@ namespace Tests
 		[Fact]
 		public void RealDollFileReadsBackToTheSameNodes()
 		{
-			var path = Path.Combine(RepoRoot(), "data/Doll/Tsukiko/chara.dat");
+			var path = Path.Combine(Game.RepoRoot(), "data/Doll/Tsukiko/chara.dat");
 			Assert.True(File.Exists(path));
 			var text = SaveLoadSave(path, "tsukiko");
 			Assert.True(JToken.DeepEquals(JToken.Parse(File.ReadAllText(path)), JToken.Parse(text)));
@@ -133,11 +130,7 @@ namespace Tests
 		[Fact]
 		public void EmittedParticleLivesForItsLifeThenFreesItsElement()
 		{
-			Directory.SetCurrentDirectory(RepoRoot());
-			Player.Reset();
-			// the pool is static: drop elements of earlier scenes
-			var pool = typeof(ParticleMgr).GetField("mParticle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-			((System.Collections.IList)pool.GetValue(null)).Clear();
+			Game.Clean();
 			ParticleMgr.registImageInfo(new ParticleMgr.ImageInfo("Circle.spr", 1, new Vector2(16, 16)));
 			ParticleMgr.Initialize();
 			Player.Frame("");

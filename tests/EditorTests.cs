@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using MelbeFen;
 using MelbeFen.Doll;
 using MelbeFen.Doll.Motion;
@@ -16,16 +15,14 @@ namespace Tests
 	[Collection("Player")]
 	public class EditorTests
 	{
-		static string RepoRoot([CallerFilePath] string file = "") => Path.GetDirectoryName(Path.GetDirectoryName(file));
-
 		// a copy of data/ and Assets/ per test: the editor writes there
 		static void Scene(string name)
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "editor_" + name);
 			if (Directory.Exists(dir)) Directory.Delete(dir, true);
-			foreach (var f in new[] { "data", "Assets" }.SelectMany(s => Directory.GetFiles(Path.Combine(RepoRoot(), s), "*", SearchOption.AllDirectories)))
+			foreach (var f in new[] { "data", "Assets" }.SelectMany(s => Directory.GetFiles(Path.Combine(Game.RepoRoot(), s), "*", SearchOption.AllDirectories)))
 			{
-				string to = Path.Combine(dir, f.Substring(RepoRoot().Length + 1));
+				string to = Path.Combine(dir, f.Substring(Game.RepoRoot().Length + 1));
 				Directory.CreateDirectory(Path.GetDirectoryName(to));
 				File.Copy(f, to);
 			}
@@ -121,7 +118,7 @@ namespace Tests
 			var d = Open().EditDollObject;
 			string chara = Path.GetFullPath("data/Doll/TemplateDoll/chara.dat"), one = Path.GetFullPath("one.mot");
 			Framework.OpenSaveFileDialog = Framework.OpenLoadFileDialog = f => new List<string> { chara };
-			d.addKeyFrame();
+			Player.Frame("click:追加");
 			var m = d.getMotionData();
 			m.setAngle(12.5f, 0, m.getKeyLength() - 1);
 			string saved = Sig(d);

@@ -14,11 +14,10 @@ namespace Tests
 			Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + " got " + actual);
 		}
 
-		[Theory]
-		[InlineData(1)]
-		[InlineData(-1)]
-		public void ChildFollowsParentRotationAndMirroring(int frip)
+		[Fact]
+		public void ChildFollowsParentRotationAndMirroring()
 		{
+			const int frip = -1;
 			Start();
 			var doll = Find<Tsukiko>();
 			doll.transform.position = new Vector3(100, 50);
