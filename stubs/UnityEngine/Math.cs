@@ -136,6 +136,5 @@ namespace UnityEngine
 		public static float deltaTime => fixedDeltaTime;
 		public static float fixedDeltaTime => 1f / 30f;
 		public static float time => Player.FrameCount * fixedDeltaTime;
-		public static int frameCount => Player.FrameCount;
 	}
 }
