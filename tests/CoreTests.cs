@@ -80,10 +80,11 @@ namespace Tests
 		{
 			var bin = new BinaryData();
 			bin.writeUnSigned1byte(200);
-			bin.writeUnSigned2byte(0xFFFE);
+			bin.writeUnSigned1byte(0xFE);
+			bin.writeUnSigned1byte(0xFF);
 			bin.writeUnSigned4byte(-5);
 			bin.writeUnSigned4byte(123456);
-			bin.writeString("月子 abc");
+			bin.writeString("位置 abc");
 			bin.writeUnSigned1byte(0x7F);
 			bin.save(Temp("bin"));
 
@@ -91,9 +92,9 @@ namespace Tests
 			Assert.Equal(1 + 2 + 4 + 4 + 2 + 10 + 1, r.ByteSize);
 			Assert.Equal(200, r.readUnSigned1byte());
 			Assert.Equal(-2, r.readSigned2byte());
-			Assert.Equal(-5, r.readSigned4byte());
+			Assert.Equal(0xFFFFFFFBu, r.readUnSigned4byte());
 			Assert.Equal(123456u, r.readUnSigned4byte());
-			Assert.Equal("月子 abc", r.readString());
+			Assert.Equal("位置 abc", r.readString());
 			Assert.False(r.IsEOF);
 			Assert.Equal(0x7F, r.readSigned1byte());
 			Assert.True(r.IsEOF);

@@ -40,13 +40,11 @@ namespace MelbeFen.File
 
 		public int readSigned1byte() { return (sbyte)read_(1); }
 		public int readSigned2byte() { return (short)read_(2); }
-		public int readSigned4byte() { return (int)read_(4); }
 		public int readUnSigned1byte() { return (int)read_(1); }
 		public int readUnSigned2byte() { return (int)read_(2); }
 		public uint readUnSigned4byte() { return read_(4); }
 
 		public void writeUnSigned1byte(int value) { write_(value, 1); }
-		public void writeUnSigned2byte(int value) { write_(value, 2); }
 		public void writeUnSigned4byte(long value) { write_(value, 4); }
 
 		// 2byte の長さ + UTF-8
@@ -60,7 +58,7 @@ namespace MelbeFen.File
 		public void writeString(string value)
 		{
 			byte[] bytes = Encoding.UTF8.GetBytes(value);
-			writeUnSigned2byte(bytes.Length);
+			write_(bytes.Length, 2);
 			mData.AddRange(bytes);
 		}
 
