@@ -442,7 +442,7 @@ namespace MelbeFen.Doll.Motion
 
                 foreach (var parts_node in node.getChild())
                 {
-                    if (parts_node.Name == "Index")
+                    if (parts_node.Name == "TemplateIndex")
                     {
                         template_index = parts_node.getValue<int>();
                         break;
