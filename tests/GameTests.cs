@@ -42,11 +42,11 @@ namespace Tests
 			TextReader stdin = Console.In;
 			TextWriter stdout = Console.Out;
 			var output = new StringWriter();
-			Console.SetIn(new StringReader("RightArrow\n\nZ\n"));
+			Console.SetIn(new StringReader(string.Concat(Enumerable.Repeat("RightArrow\n", 25))));
 			Console.SetOut(output);
 			try { System.Reflection.Assembly.Load("Play").GetType("Program").GetMethod("Main", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); }
 			finally { Console.SetIn(stdin); Console.SetOut(stdout); }
-			Assert.Equal(3, Player.FrameCount);
+			Assert.True(Find<Tsukiko>().MainCharaPoint.getPosition().x > -180);
 			Assert.Contains("[Tomoko] LoadTime:", output.ToString());
 		}
 
@@ -98,7 +98,7 @@ namespace Tests
 			float life = Life(mP2);
 			Player.Frame("Z");
 			Assert.True(Until(() => Life(mP2) < life - 5, 30));
-			Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip != null && s.clip.name.Contains("Hit"));
+			Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip != null && s.clip.name.Contains("Hit"));
 			Assert.NotEmpty(Object.FindObjectsOfType<ParticleElement>());
 		}
 

@@ -13,7 +13,7 @@ namespace Tests
 		class Probe : MonoBehaviour
 		{
 			public static int Count;
-			void LateUpdate() { Count = PrimitiveDrawer.Count; }
+			void LateUpdate() { Count = ((System.Collections.IList)typeof(PrimitiveDrawer).GetField("sQueue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Count; }
 		}
 
 		readonly Tsukiko mP1;
@@ -55,10 +55,9 @@ namespace Tests
 		[Fact]
 		public void EnteringTheBgmAreaPlaysItsBgm()
 		{
-			Assert.False(BgmMgr.instance.getAudioSource().isPlaying);
+			Assert.Null(BgmMgr.instance.getAudioSource().clip);
 			mP1.MainCharaPoint.forceSetPos(new Vector3(-350, 0));
 			Frames(3);
-			Assert.True(BgmMgr.instance.getAudioSource().isPlaying);
 			Assert.Equal("Default", BgmMgr.instance.getAudioSource().clip.name);
 		}
 

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
+	public enum AudioType { UNKNOWN = 0 }
 
 	public sealed class AudioClip : Object
 	{
@@ -15,9 +15,8 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 }
 

@@ -1,7 +1,7 @@
 // Part of the plain stand-in for the Unity engine (not Unity's code; nothing is rendered or heard): immediate-mode GUI answering click: tokens.
 namespace UnityEngine
 {
-	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8 }
+	public enum EventType { Repaint = 7 }
 
 	// OnGUI runs once a frame in the stand-in, always as the Repaint event.
 	public sealed class Event

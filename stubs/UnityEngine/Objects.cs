@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1 }
+	public enum HideFlags { HideInHierarchy = 1 }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
@@ -32,28 +32,13 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) => !(a == b);
 		public override bool Equals(object o) => o is Object other ? this == other : o == null && !this;
 		public override int GetHashCode() => base.GetHashCode();
-		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		public static void Destroy(Object obj) { if (obj) Player.destroyLater_(obj); }
 		public static void DestroyImmediate(Object obj) { if (obj) Player.destroyNow_(obj); }
 		public static void DontDestroyOnLoad(Object target) { }
 
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-			if (src == null) return original;
-			var copy = new GameObject(src.name + "(Clone)") { layer = src.layer, hideFlags = src.hideFlags };
-			copy.transform.position = src.transform.position;
-			copy.transform.rotation = src.transform.rotation;
-			copy.transform.localScale = src.transform.localScale;
-			foreach (var c in src.mComponents)
-			{
-				if (!(c is Transform) && copy.GetComponent(c.GetType()) == null) copy.AddComponent(c.GetType());
-			}
-			if (!src.activeSelf) copy.SetActive(false);
-			return original is GameObject ? copy as T : copy.GetComponent(original.GetType()) as T;
-		}
+		// The prefabs that Resources.Load gives are empty GameObjects: a copy is a new, empty one in the scene.
+		public static GameObject Instantiate(GameObject original) => new GameObject(original.name + "(Clone)");
 
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
@@ -116,7 +101,6 @@ namespace UnityEngine
 		internal override Object nameHolder_() => mGameObject;
 		public GameObject gameObject => mGameObject;
 		public Transform transform => mGameObject.transform;
-		public Component GetComponent(Type type) => mGameObject.GetComponent(type);
 		public T GetComponent<T>() => mGameObject.GetComponent<T>();
 	}
 
@@ -130,7 +114,6 @@ namespace UnityEngine
 		public Quaternion rotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
 		public void Translate(float x, float y, float z) { position += new Vector3(x, y, z); }
-		public void Translate(Vector3 translation) { position += translation; }
 	}
 
 	public static class Debug

@@ -4,8 +4,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
-	public enum CollisionDetectionMode2D { Discrete = 0, Continuous = 1 }
+	public enum RigidbodyConstraints2D { FreezeRotation = 4 }
+	public enum CollisionDetectionMode2D { Continuous = 1 }
 
 	public class PhysicsMaterial2D : Object
 	{
@@ -45,8 +45,6 @@ namespace UnityEngine
 	{
 		public Collider2D collider { get; set; }
 		public Vector2 point { get; set; }
-		public float distance { get; set; }
-		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 
 	public static class Physics2D
@@ -101,7 +99,7 @@ namespace UnityEngine
 					if (t <= distance && t < best)
 					{
 						best = t;
-						hit = new RaycastHit2D { collider = edge, point = origin + d * t, distance = t };
+						hit = new RaycastHit2D { collider = edge, point = origin + d * t };
 					}
 				}
 			}

@@ -18,8 +18,6 @@ namespace UnityEngine
 		private static readonly string[] sNames = { "Awake", "Start", "FixedUpdate", "Update", "LateUpdate", "OnGUI", "OnDestroy" };
 		private const int cAwake = 0, cStart = 1, cFixedUpdate = 2, cUpdate = 3, cLateUpdate = 4, cOnGUI = 5, cOnDestroy = 6;
 
-		public static int FrameCount { get; private set; }
-
 		/// <summary>
 		/// One frame. line: KeyCode names held this frame and click:&lt;label&gt; tokens, space separated.
 		/// </summary>
@@ -38,11 +36,10 @@ namespace UnityEngine
 				sDestroyQueue.RemoveAt(0);
 				destroyNow_(obj);
 			}
-			FrameCount++;
 		}
 
 		/// <summary>
-		/// Destroys every scene object (with OnDestroy) and clears input and frame count.
+		/// Destroys every scene object (with OnDestroy) and clears input.
 		/// </summary>
 		public static void Reset()
 		{
@@ -51,7 +48,6 @@ namespace UnityEngine
 			sComponents.Clear();
 			sDestroyQueue.Clear();
 			Input.reset_();
-			FrameCount = 0;
 			Random.sRandom = new System.Random(0);
 		}
 

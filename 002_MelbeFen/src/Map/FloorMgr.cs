@@ -13,8 +13,6 @@ namespace MelbeFen.Map
 		/// </summary>
 		public struct HitInfo
 		{
-			public Vector2 Point;
-			public float Distance;
 		}
 
 		private List<Floor> mFloorList = new List<Floor>();
@@ -53,8 +51,6 @@ namespace MelbeFen.Map
 			{
 				return null;
 			}
-			info.Point = ray.point;
-			info.Distance = ray.distance;
 			return ray.collider.gameObject.GetComponent<Floor>();
 		}
 	}

@@ -19,9 +19,6 @@ namespace MelbeFen.Graphics.Primitive
 
 		private static List<Item> sQueue = new List<Item>();
 
-		// 溜まっている図形の数
-		public static int Count { get { return sQueue.Count; } }
-
 		// 球は外接する正方形で描く
 		public static void AddSphere(Vector3 pos, float radius, Color color)
 		{
