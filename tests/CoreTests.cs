@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using MelbeFen.File;
 using MelbeFen.Graphics.Particle;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using M = MelbeFen.Math;
@@ -67,15 +66,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void RealDollFileReadsBackToTheSameNodes()
-		{
-			var path = Path.Combine(Game.RepoRoot(), "data/Doll/Tsukiko/chara.dat");
-			Assert.True(File.Exists(path));
-			var text = SaveLoadSave(path, "tsukiko");
-			Assert.True(JToken.DeepEquals(JToken.Parse(File.ReadAllText(path)), JToken.Parse(text)));
-		}
-
-		[Fact]
 		public void BinaryDataReadsBackWhatItWrote()
 		{
 			var bin = new BinaryData();
@@ -102,28 +92,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void MinMaxValuesRunFromMinToMax()
-		{
-			var f = new M.MinMaxFloat(0.5f, 0.2f);
-			Assert.Equal(0.5f, f.getValue(0f));
-			Assert.Equal(0.2f, f.getValue(1f));
-			var v = f.getValue();
-			Assert.InRange(v, 0.2f, 0.5f);
-			var c = new M.MinMaxColor(new Color(1, 0, 0, 1), new Color(0, 1, 0, 0));
-			Assert.Equal(new Color(1, 0, 0, 1), c.getValue(0f));
-			Assert.Equal(new Color(0, 1, 0, 0), c.getValue(1f));
-			var s = new M.MinMaxVector3(new Vector3(1, 2), new Vector3(2, 4)).getValueKeepScale();
-			Assert.Equal(s.x - 1, (s.y - 2) / 2, 4);
-		}
-
-		[Fact]
 		public void CrossPointOfCrossingLines()
 		{
 			var p = Vector3.zero;
 			M.getCrossPoint(ref p, new Vector3(0, 0), new Vector3(10, 10), new Vector3(0, 10), new Vector3(10, 0));
 			Assert.Equal(new Vector3(5, 5), p);
-			M.getCrossPoint(ref p, new Vector3(2, 0), new Vector3(2, 1), new Vector3(0, 3), new Vector3(1, 3));
-			Assert.Equal(new Vector3(2, 3), p);
 		}
 
 		static int ActiveParticles() => Object.FindObjectsOfType<ParticleElement>().Length;

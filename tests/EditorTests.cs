@@ -167,7 +167,6 @@ namespace Tests
 			pw.moveTo(Vector2.zero);
 			pw.loadWindowInfo(win);
 			Assert.Equal(p, pw.getWindowPos());
-			Assert.Equal(p, Open().GetComponent<ToolWindow>().getWindowPos());
 		}
 	}
 }

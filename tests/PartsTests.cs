@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using MelbeFen.Collision;
 using MelbeFen.Doll;
 using UnityEngine;
@@ -76,6 +78,51 @@ namespace Tests
 			Player.Frame("");
 			Player.Frame("");
 			Near(held, attack.Position);
+		}
+
+		class OldDoll : DollObject
+		{
+			protected override void Start() { base.Start(); loadDoll("Old"); }
+		}
+
+		// version (2 bytes), then records, then the end tag 0xFF; 2-byte values little endian
+		static void Bin(string path, params int[] bytes) => File.WriteAllBytes(path, new byte[] { 1, 0 }.Concat(bytes.Select(b => (byte)b)).Concat(new byte[] { 0xFF }).ToArray());
+
+		[Fact]
+		public void OldBinaryDollLoadsPartsAndPlaysItsMotion()
+		{
+			Clean();
+			string dir = Path.Combine(Path.GetTempPath(), "parts_old"), doll = Path.Combine(dir, "data/Doll/Old"), prefab = "Assets/Resources/MelbeFen/Prefabs/Parts.prefab";
+			if (Directory.Exists(dir)) Directory.Delete(dir, true);
+			Directory.CreateDirectory(doll);
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, prefab)));
+			File.Copy(prefab, Path.Combine(dir, prefab));
+			File.Copy("data/Doll/TemplateDoll/Parts.spr", Path.Combine(doll, "Parts.spr"));
+			File.WriteAllText(Path.Combine(doll, "image.dat"), "1,16,16,Parts.spr\n");
+			File.WriteAllText(Path.Combine(doll, "motion.dat"), "Wave\n");
+			Bin(Path.Combine(doll, "chrbase.dat"), 0, 2);                          // two parts
+			Bin(Path.Combine(doll, "chrpart.dat"), 1, 0, 0, 1, 1, 0, 0, 1, 0);    // sprites 0, 0; part 1's parent is part 0
+			// template: two keys, part 1 at y 0 then y 20
+			Bin(Path.Combine(doll, "template.motbase"), 0, 0, 0, 0, 0, 1, 10, 0);
+			Bin(Path.Combine(doll, "template.motpart"), 1, 0, 1, 0, 0, 1, 1, 1, 20, 0);
+			// Wave: step 0 and 10; part 1 on picture 1, its angle 0 then 90
+			Bin(Path.Combine(doll, "Wave.motbase"), 0, 0, 0, 0, 0, 1, 10, 0);
+			Bin(Path.Combine(doll, "Wave.motpart"), 2, 0, 1, 0, 0, 13, 1, 0, 1, 2, 1, 1, 90, 0, 13, 1, 1, 1);
+			Directory.SetCurrentDirectory(dir);
+
+			var old = new GameObject("Old").AddComponent<OldDoll>();
+			Frames(4);
+			Assert.Equal(new[] { "Part_0", "Part_1" }, new[] { old.getPart(0).name, old.getPart(1).name });
+			Assert.Null(old.getPart(0).Parent);
+			Assert.Same(old.getPart(0), old.getPart(1).Parent);
+			Assert.Equal("Wave", old.CurrentMotionName);
+			Assert.InRange(old.getPart(1).DrawAngle.Value, 10f, 80f);
+
+			// saved in the new form and loaded again: the template key is the one the values were saved against
+			old.saveRawData("data/Doll/Old/chara.dat");
+			var back = new GameObject("Back").AddComponent<OldDoll>();
+			Frames(1);
+			Assert.Equal(old.getMotionData(0).getOffset(1, 1).y, back.getMotionData(back.getMotionIndex("Wave")).getOffset(1, 1).y);
 		}
 	}
 }
