@@ -22,9 +22,9 @@ namespace MelbeFen.Doll
 		}
 		public class IntValue
 		{
-			public int ValueInner, ValueDiff, ValueOffset, ValueView;
+			public int ValueInner, ValueView;
 			public int ValueForce = -1;
-			public int Value { get { return ValueForce >= 0 ? ValueForce : ValueInner + ValueOffset; } }
+			public int Value { get { return ValueForce >= 0 ? ValueForce : ValueInner; } }
 		}
 
 		public DollObject Root { get; set; }

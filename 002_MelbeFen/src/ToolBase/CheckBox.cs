@@ -14,11 +14,6 @@ namespace MelbeFen.ToolBase
 			mLabel = label;
 		}
 
-		protected override bool isEqual(bool a, bool b)
-		{
-			return a == b;
-		}
-
 		public override bool calcGUI()
 		{
 			return GUI.Toggle(mRect, mValue, mLabel);

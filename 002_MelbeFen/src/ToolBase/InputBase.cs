@@ -118,7 +118,10 @@ namespace MelbeFen.ToolBase
 			return false;
 		}
 
-		protected abstract bool isEqual(T a, T b);
+		protected virtual bool isEqual(T a, T b)
+		{
+			return EqualityComparer<T>.Default.Equals(a, b);
+		}
 
 		/// <summary>
 		/// ドラッグ処理: base_value はドラッグ開始時の値、move_x はドラッグ量

@@ -16,11 +16,6 @@ namespace MelbeFen.ToolBase
 			mPreValue = "";
 		}
 
-		protected override bool isEqual(string a, string b)
-		{
-			return a == b;
-		}
-
 		public override string calcGUI()
 		{
 			return GUI.TextField(mRect, mValue, mMaxLength);
