@@ -141,11 +141,12 @@ namespace Tests
 		[Fact]
 		public void KeysOneAndTwoSwapEachFighterForTheOther()
 		{
-			Frames(1, "Alpha2");
+			// a key held for two frames swaps once
+			Frames(2, "Alpha2");
 			Frames(2);
-			Frames(1, "Alpha1");
+			Frames(2, "Alpha1");
 			Frames(2);
-			Frames(1, "Alpha2");
+			Frames(2, "Alpha2");
 			Frames(2);
 			var p1 = Object.FindObjectsOfType<CharaBase>().Single(c => c.PlayerId == 0);
 			var p2 = Object.FindObjectsOfType<CharaBase>().Single(c => c.PlayerId == 1);
@@ -153,6 +154,10 @@ namespace Tests
 			Assert.Equal("Tomoko_2P", p2.DollName);
 			Assert.Same(p2, p1.Enemy);
 			Assert.Same(p1, p2.Enemy);
+			// the mirror match's second look swaps back too
+			Frames(1, "Alpha2");
+			Frames(2);
+			Assert.IsType<Tsukiko>(Object.FindObjectsOfType<CharaBase>().Single(c => c.PlayerId == 1));
 		}
 
 		[Fact]

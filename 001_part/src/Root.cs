@@ -73,7 +73,7 @@ public class Root : MonoBehaviour
 			// snapping.
 			CameraSetting.Zoom += (mTargetZoom - CameraSetting.Zoom) * 0.01f;
 		}
-		if (Input.GetKey(KeyCode.Alpha1))
+		if (Input.GetKeyDown(KeyCode.Alpha1))
 		{
 			// Unlink the opponent first so it holds no reference to the fighter being destroyed.
 			mChara2.Enemy = null;
@@ -97,7 +97,7 @@ public class Root : MonoBehaviour
 			// Both links are restored so each fighter targets the new opponent.
 			mChara2.Enemy = mChara1;
 		}
-		if (Input.GetKey(KeyCode.Alpha2))
+		if (Input.GetKeyDown(KeyCode.Alpha2))
 		{
 			mChara1.Enemy = null;
 			bool isCPU2 = mChara2.IsCPU;
@@ -107,6 +107,7 @@ public class Root : MonoBehaviour
 			switch (dollName2)
 			{
 			case "Tomoko":
+			case "Tomoko_2P":
 				mChara2 = gameObject2.AddComponent<Tsukiko>();
 				break;
 			case "Tsukiko":
