@@ -119,6 +119,18 @@ namespace Tests
 
 			ParticleMgr.Emit(args);
 			Assert.Equal(1, ActiveParticles());
+
+			// a ground-hitting one moves with its physics point and calls back once, when it lands
+			new GameObject().AddComponent<MelbeFen.Map.Floor>().setup(new Vector2(-100, 0), new Vector2(100, 0), false);
+			for (int i = 0; i < 8; ++i) { Player.Frame(""); }
+			ParticleMgr.Emit(new CreateArgs { ImageIndex = 0, HitGround = true, Position = new M.MinMaxVector3(new Vector3(0, 3)),
+				Speed = new M.MinMaxVector3(new Vector3(0.1f, 0)), Gravity = new M.MinMaxFloat(-0.1f) });
+			var ground = Game.Find<ParticleElement>();
+			int hits = 0;
+			ground.HitCallBack = e => hits++;
+			for (int i = 0; i < 8; ++i) { Player.Frame(""); }
+			Assert.Equal(1, hits);
+			Assert.True(ground.Position.x > 0 && ground.Position.y < 3);
 		}
 	}
 }

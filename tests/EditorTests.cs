@@ -94,6 +94,14 @@ namespace Tests
 			Assert.Equal(2, w.Hits);
 			Assert.Equal(!rag, mot.isRagDoll(0, 0));
 			Assert.Equal(-4f, mot.getAngle(0, 0));
+			// the editor's RagDollDir box: drag it 20 px right at rate 0.5
+			Frames("click:編集", "");
+			var main = e.GetComponent<ToolWindow>();
+			var box = typeof(ToolWindow).Assembly.GetType("MelbeFen.Doll.Tool.MainWindow+MotionInput").GetField("RagDollGravDir").GetValue(main.GetType().GetField("mMotionInput", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(main));
+			var at = main.getWindowPos() + ((Rect)typeof(InputBase<float>).GetField("mRect", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box)).position + new Vector2(5, 5);
+			float dir = mot.getRagDollGravDir(e.EditPart, e.EditKeyFrame);
+			Frames($"Mouse0 mouse:{at.x},{600 - at.y}", $"Mouse0 mouse:{at.x + 20},{600 - at.y}", "", "");
+			Assert.Equal(dir + 10f, mot.getRagDollGravDir(e.EditPart, e.EditKeyFrame), 3);
 		}
 
 		[Fact]

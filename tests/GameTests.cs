@@ -58,6 +58,7 @@ namespace Tests
 			Assert.Equal(new[] { "Tsukiko", "Tomoko" }, new[] { mP1.DollName, mP2.DollName });
 			Assert.All(new[] { mP1, mP2 }, c => { Assert.Equal("Wait", c.CurrentMotionName); Assert.Equal(34, c.getPartsNum()); });
 			Assert.DoesNotContain("Load Failed", MelbeFen.Debug.Logger.Text);
+			Assert.Equal(-1, mP1.getMotionIndex("NoSuchMotion"));
 			Assert.DoesNotContain("見つかりません", MelbeFen.Debug.Logger.Text);
 		}
 

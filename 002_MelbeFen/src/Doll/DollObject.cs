@@ -233,9 +233,10 @@ namespace MelbeFen.Doll
 		public int getMotionIndex(string mot_name)
 		{
 			int result = -1;
-			// A missing name makes TryGetValue write 0 into result, so an unknown motion returns
-			// 0, not -1.
-			mMotionDictionary.TryGetValue(mot_name, out result);
+			if (!mMotionDictionary.TryGetValue(mot_name, out result))
+			{
+				result = -1;
+			}
 			return result;
 		}
 

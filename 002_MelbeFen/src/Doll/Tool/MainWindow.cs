@@ -73,6 +73,8 @@ namespace MelbeFen.Doll.Tool
 				ScaleRT.ParentWindow = parent;
 				ScaleLB.ParentWindow = parent;
 				ScaleRB.ParentWindow = parent;
+				RagDollGravDir.ParentWindow = parent;
+				EventList.ParentWindow = parent;
 			}
 		}
 

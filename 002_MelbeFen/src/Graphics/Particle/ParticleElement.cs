@@ -64,12 +64,15 @@ public class ParticleElement : MeshObject
 		this.Color			= mColorFromTo.getValue(0f);
 
 		var pos = args.Position.getValue();
-		// Ground-hitting particles hand position and gravity to the physics point; free particles
-		// integrate them here instead.
+		// Ground-hitting particles hand position, speed and gravity to the physics point; free
+		// particles integrate them here instead.
 		if(mHitGround == true)
 		{
 			mPhysPoint.transform.position	= pos;
-			mPhysPoint.Gravity				= args.Gravity.getValue();
+			// The physics point pulls down by a positive gravity, the args by a negative one.
+			mPhysPoint.Gravity				= -args.Gravity.getValue();
+			// Per-frame speed to the body's per-second velocity, replacing a reused element's.
+			mPhysPoint.getRigidbody().velocity	= mSpeed * 30f;
 			mPhysPoint.gameObject.SetActive(true);
 		}
 		else
@@ -105,8 +108,8 @@ public class ParticleElement : MeshObject
 		this.Scale = mScaleBase * mScaleFromTo.getValue(time);
 		this.Color = mColorFromTo.getValue(time);
 
-		// Calls back on every frame the physics point reports IsAir, not only once.
-		if(mHitGround == true && mPhysPoint.IsAir == true)
+		// Calls back once, on the frame the physics point lands.
+		if(mHitGround == true && mPhysPoint.IsContactNow == true)
 		{
 			this.HitCallBack(this);
 		}
@@ -131,6 +134,10 @@ public class ParticleElement : MeshObject
 		{
 			mSpeed.y	+= mGravity;
 			this.Position += mSpeed;
+		}
+		else
+		{
+			this.Position = mPhysPoint.getPosition();
 		}
 
 		// Enabled only after the first full update, so a reused particle never shows last frame's
