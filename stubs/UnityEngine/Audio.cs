@@ -62,5 +62,6 @@ namespace UnityEngine.Networking
 			downloadHandler?.receive_(mUrl);
 			isDone = true;
 		}
+		public void Dispose() { }
 	}
 }

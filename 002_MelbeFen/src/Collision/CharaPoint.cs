@@ -260,11 +260,11 @@ namespace MelbeFen.Collision
 
                 if (this.MoveHorizon + this.ExtMoveHorizon != 0.0f)
                 {
-                    this.State = StateKind.Normal;
+                    this.State = StateKind.GroundMove;
                 }
                 else
                 {
-                    this.State = StateKind.GroundMove;
+                    this.State = StateKind.Normal;
                 }
             }
 

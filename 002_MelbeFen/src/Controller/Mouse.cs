@@ -172,13 +172,12 @@ namespace MelbeFen.Controller
 
             public void release()
             {
-                // A release below the default threshold leaves mIsDrag set and raises no
-                // end-of-drag flag; the next push resets it.
+                // A release below the default threshold raises no end-of-drag flag.
                 if (isDrag())
                 {
-                    mIsDrag = false;
                     IsEndDrag = true;
                 }
+                mIsDrag = false;
             }
 		}
 

@@ -35,13 +35,14 @@ namespace MelbeFen.Sound
 				}
 				Debug.Logger.AddLog("Bgm", "Done. " + url);
 				mAudioClip = ((UnityEngine.Networking.DownloadHandlerAudioClip)request.downloadHandler).audioClip;
+				request.Dispose();
 			}
 			else
 			{
 				// リソースから読み込む場合
 				Debug.Logger.AddLog("Bgm", "Load From Resources");
 				// Resources paths drop the extension, so "data/a.ogg" becomes "data/a".
-				string resourcePath = System.IO.Path.GetDirectoryName(path) + "/" + System.IO.Path.GetFileNameWithoutExtension(path);
+				string resourcePath = System.IO.Path.ChangeExtension(path, null);
 				mAudioClip = Resources.Load(resourcePath) as AudioClip;
 			}
 
@@ -67,7 +68,10 @@ namespace MelbeFen.Sound
 		/// <param name="source">BGMソース</param>
 		public void stop(AudioSource source)
 		{
-			source.Stop();
+			if (source.clip == mAudioClip)
+			{
+				source.Stop();
+			}
 		}
 	}
 }

@@ -35,13 +35,14 @@ namespace MelbeFen.Sound
 				}
 				Debug.Logger.AddLog("Sound", "Done. " + url);
 				mAudioClip = ((UnityEngine.Networking.DownloadHandlerAudioClip)request.downloadHandler).audioClip;
+				request.Dispose();
 			}
 			else
 			{
 				// リソースから読み込む場合
 				Debug.Logger.AddLog("Sound", "Load From Resources");
 				// Resources paths drop the extension, so "se/hit.wav" becomes "se/hit".
-				string resourcePath = System.IO.Path.GetDirectoryName(path) + "/" + System.IO.Path.GetFileNameWithoutExtension(path);
+				string resourcePath = System.IO.Path.ChangeExtension(path, null);
 				mAudioClip = Resources.Load(resourcePath) as AudioClip;
 			}
 
