@@ -233,11 +233,7 @@ namespace MelbeFen.Doll
 		public int getMotionIndex(string mot_name)
 		{
 			int result = -1;
-			if (!mMotionDictionary.TryGetValue(mot_name, out result))
-			{
-				result = -1;
-			}
-			return result;
+			return mMotionDictionary.TryGetValue(mot_name, out result) ? result : -1;
 		}
 
 		// キーの個数
