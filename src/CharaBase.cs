@@ -42,7 +42,7 @@ public class CharaBase : DollObject
     private bool mIsAddTsukare = false;
 
     //! あざ画像
-    private Image mAse;
+    private Image mAza;
 
     //----------------------------------------------------
 
@@ -172,7 +172,7 @@ public class CharaBase : DollObject
     private class HurtTexture
     {
         public Parts TargetParts { get; set; }
-        public Texture2D PartSubTetxture { get; set; }
+        public Texture2D PartSubTexture { get; set; }
         public RenderTexture PartRenderTexture { get; set; }
     }
 
@@ -221,7 +221,7 @@ public class CharaBase : DollObject
                             {
                                 var args = new CreateArgs
                                 {
-                                    ImageIndex = 1,
+                                    ImageIndex = Particle.Type_Fluid,
                                     Position = new MinMaxVector3( pos ),
                                     Speed = new MinMaxVector3( new Vector3( 6, 10.0f ), new Vector3( -6, 20.0f ) ),
                                     Scale = new MinMaxVector3( new Vector2( 0.01f, 0.01f ), new Vector2( 0.1f, 0.1f ) ),
@@ -303,7 +303,7 @@ public class CharaBase : DollObject
 
         ParticleMgr.Emit( new CreateArgs
         {
-            ImageIndex = 3,
+            ImageIndex = Particle.Type_Ring,
             Position = new MinMaxVector3( pos ),
             Speed = new MinMaxVector3( Vector3.zero ),
             Life = new MinMaxFloat( 3.0f, 6.0f ),
@@ -317,7 +317,7 @@ public class CharaBase : DollObject
 
         ParticleMgr.Emit( new CreateArgs
         {
-            ImageIndex = 1,
+            ImageIndex = Particle.Type_Fluid,
             Position = new MinMaxVector3( pos ),
             Speed = new MinMaxVector3( new Vector3( -10.0f, -10 ), new Vector3( 10.0f, 10 ) ),
             Scale = new MinMaxVector3( new Vector2( 0.01f, 0.01f ), new Vector2( 0.1f, 0.1f ) ),
@@ -444,7 +444,7 @@ public class CharaBase : DollObject
             {
                 TargetParts = part,
                 PartRenderTexture = rt,
-                PartSubTetxture = texture,
+                PartSubTexture = texture,
             };
         }
         catch( System.Exception e )
@@ -484,8 +484,8 @@ public class CharaBase : DollObject
                 int y = Random.Range( 0, cSubTextureSize );
                 var rect = new Rect( x, y, w, h );
 
-                var vector = new Rect( 0, 0, 1, 1 );
-                UnityEngine.Graphics.DrawTexture( rect, image, vector, 0, 0, 0, 0, new Color( 1.0f, 1.0f, 1.0f, 0.25f ) );
+                var source_rect = new Rect( 0, 0, 1, 1 );
+                UnityEngine.Graphics.DrawTexture( rect, image, source_rect, 0, 0, 0, 0, new Color( 1.0f, 1.0f, 1.0f, 0.25f ) );
             }
         }
 
@@ -502,8 +502,8 @@ public class CharaBase : DollObject
                 int y = Random.Range( 0, cSubTextureSize );
                 var rect = new Rect( x, y, w, h );
 
-                var vector = new Rect( 0, 0, 1, 1 );
-                UnityEngine.Graphics.DrawTexture( rect, image, vector, 0, 0, 0, 0, new Color( 1.0f, 1.0f, 1.0f, 0.25f ) );
+                var source_rect = new Rect( 0, 0, 1, 1 );
+                UnityEngine.Graphics.DrawTexture( rect, image, source_rect, 0, 0, 0, 0, new Color( 1.0f, 1.0f, 1.0f, 0.25f ) );
             }
         }
 
@@ -520,16 +520,16 @@ public class CharaBase : DollObject
                 int y = Random.Range( 0, cSubTextureSize );
                 var rect = new Rect( x, y, w, h );
 
-                var vector = new Rect( 0, 0, 1, 1 );
-                UnityEngine.Graphics.DrawTexture( rect, image, vector, 0, 0, 0, 0, new Color( 1.0f, 1.0f, 1.0f, 0.5f ) );
+                var source_rect = new Rect( 0, 0, 1, 1 );
+                UnityEngine.Graphics.DrawTexture( rect, image, source_rect, 0, 0, 0, 0, new Color( 1.0f, 1.0f, 1.0f, 0.5f ) );
             }
         }
 
         GL.PopMatrix();
         // ReadPixels copies from the active render texture, so RenderTexture.active must still be
         // the part's texture here. It is reset only afterwards.
-        texture.PartSubTetxture.ReadPixels( new Rect( 0, 0, texture.PartRenderTexture.width, texture.PartRenderTexture.height ), 0, 0 );
-        texture.PartSubTetxture.Apply();
+        texture.PartSubTexture.ReadPixels( new Rect( 0, 0, texture.PartRenderTexture.width, texture.PartRenderTexture.height ), 0, 0 );
+        texture.PartSubTexture.Apply();
         RenderTexture.active = null;
     }
 
@@ -794,8 +794,8 @@ public class CharaBase : DollObject
             loadSound( name, "Sound/" + name );
         }
 
-        // One list per collision kind; 4 is assumed to equal cNum.
-        for( int i = 0; i < 4; i++ )
+        // One list per collision kind.
+        for( int i = 0; i < cNum; i++ )
         {
             mApplyAzaParts.Add( new List<Parts>() );
             mApplyBloodParts.Add( new List<Parts>() );
@@ -832,7 +832,7 @@ public class CharaBase : DollObject
 
     private void setupCommonMotion_( ref List<List<string>> list, string base_name, string category )
     {
-        for( int i = 0; i < 4; i++ )
+        for( int i = 0; i < cNum; i++ )
         {
             var sub_list = new List<string>();
             switch( i )
@@ -968,30 +968,30 @@ public class CharaBase : DollObject
             }
             foreach( var parts in mApplyYogoreParts[i] )
             {
-                bool is_student = false;
+                bool is_listed = false;
                 foreach( var same in parts_list )
                 {
                     if( parts.name == same.name )
                     {
-                        is_student = true;
+                        is_listed = true;
                     }
                 }
-                if( is_student == false )
+                if( is_listed == false )
                 {
                     parts_list.Add( parts );
                 }
             }
             foreach( var parts in mApplyBloodParts[i] )
             {
-                bool is_student = false;
+                bool is_listed = false;
                 foreach( var same in parts_list )
                 {
                     if( parts.name == same.name )
                     {
-                        is_student = true;
+                        is_listed = true;
                     }
                 }
-                if( is_student == false )
+                if( is_listed == false )
                 {
                     parts_list.Add( parts );
                 }
@@ -1000,8 +1000,8 @@ public class CharaBase : DollObject
 
         foreach( var parts in parts_list )
         {
-            var temp = prepareSubTexture_( parts );
-            if( temp != null ) mSubTexture.Add( temp );
+            var hurt_texture = prepareSubTexture_( parts );
+            if( hurt_texture != null ) mSubTexture.Add( hurt_texture );
         }
 
         // IsReady lets the opponent start turning toward, pushing and colliding with this fighter.
@@ -1022,8 +1022,8 @@ public class CharaBase : DollObject
     {
         // The same attack collision never hits twice in a row. Its Id is remembered, and it is
         // also made invalid below once it connects.
-        if( mLastHitCollision == collision.Id ) return -1;
-        if( !collision.IsValid ) return -1;
+        if( mLastHitCollision == collision.Id ) return cNone;
+        if( !collision.IsValid ) return cNone;
         // Parts are tested in order head, body, leg1, leg2, and only the first overlap counts.
         // When a blow overlaps both head and body, the head takes it.
         for( int i = 0; i < cNum; i++ )
@@ -1107,7 +1107,7 @@ public class CharaBase : DollObject
                 return i;
             }
         }
-        return -1;
+        return cNone;
     }
 
     //! 方向転換
@@ -1210,9 +1210,9 @@ public class CharaBase : DollObject
             bool all_end = true;
             // all_end stays true only when no part has life below zero. The down motion then ends
             // early into Wait once every part has recovered to zero or more.
-            foreach( var a in mBodyLife )
+            foreach( var life in mBodyLife )
             {
-                if( a.Life < 0 )
+                if( life.Life < 0 )
                 {
                     all_end = false;
                     break;

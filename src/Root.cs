@@ -23,7 +23,7 @@ public class Root : MonoBehaviour
 
 	private void Awake()
 	{
-		base.gameObject.AddComponent<Framework>();
+		gameObject.AddComponent<Framework>();
 		// The engine's tools call these delegates to show Windows file dialogs.
 		Framework.OpenLoadFileDialog = openLoadFileDialog;
 		Framework.OpenSaveFileDialog = openSaveFileDialog;
@@ -34,26 +34,26 @@ public class Root : MonoBehaviour
 		// -edit <DollName>: open the doll editor on a doll of that name.
 		int edit = System.Array.IndexOf(System.Environment.GetCommandLineArgs(), "-edit");
 		DollObject dollObject = edit < 0 ? null : DollObject.Create(System.Environment.GetCommandLineArgs()[edit + 1]).GetComponent<DollObject>();
-		GameObject gameObject = new GameObject();
-		mChara1 = gameObject.AddComponent<Tsukiko>();
+		GameObject chara1Object = new GameObject();
+		mChara1 = chara1Object.AddComponent<Tsukiko>();
 		mChara1.setPlayer(0);
 		mChara1.IsCPU = false;
-		gameObject.transform.position = new Vector3(-200f, 0f);
-		GameObject gameObject2 = new GameObject();
-		mChara2 = gameObject2.AddComponent<Tomoko>();
+		chara1Object.transform.position = new Vector3(-200f, 0f);
+		GameObject chara2Object = new GameObject();
+		mChara2 = chara2Object.AddComponent<Tomoko>();
 		mChara2.setPlayer(1);
 		mChara2.IsCPU = true;
-		gameObject2.transform.position = new Vector3(200f, 0f);
+		chara2Object.transform.position = new Vector3(200f, 0f);
 		mChara1.Enemy = mChara2;
 		mChara2.Enemy = mChara1;
 		Particle.Initialize();
 		CameraSetting.Zoom = 1f;
 		CameraSetting.Target = new GameObject("CameraTarget");
-		if ((bool)dollObject)
+		if (dollObject)
 		{
 			new GameObject("DollEditor").AddComponent<DollEditor>().EditDollObject = dollObject;
 		}
-		if ((bool)mChara1 && (bool)mChara2)
+		if (mChara1 && mChara2)
 		{
 			MapMgr.instance.changeStage("Default", "Default", 0);
 		}
@@ -61,14 +61,14 @@ public class Root : MonoBehaviour
 
 	private void Update()
 	{
-		if ((bool)mChara1 && (bool)mChara2)
+		if (mChara1 && mChara2)
 		{
 			// Camera target sits at the midpoint of both fighters.
 			CameraSetting.Target.transform.position = (mChara1.MainCharaPoint.getPosition() + mChara2.MainCharaPoint.getPosition()) * 0.5f;
-			float num = Mathf.Abs(mChara1.MainCharaPoint.getPosition().x - mChara2.MainCharaPoint.getPosition().x);
+			float distance = Mathf.Abs(mChara1.MainCharaPoint.getPosition().x - mChara2.MainCharaPoint.getPosition().x);
 			// Zoom is 1 at 400 units apart or more and shrinks as fighters close, e.g. 0 apart
 			// gives 1 + 0.25*(-400)/320 = 0.6875.
-			mTargetZoom = 1f + Mathf.Clamp(0.25f * (num - 400f) / 320f, -0.4f, 0f);
+			mTargetZoom = 1f + Mathf.Clamp(0.25f * (distance - 400f) / 320f, -0.4f, 0f);
 			// Eases 1% of the remaining gap per frame, so zoom changes gradually instead of
 			// snapping.
 			CameraSetting.Zoom += (mTargetZoom - CameraSetting.Zoom) * 0.01f;
@@ -80,15 +80,15 @@ public class Root : MonoBehaviour
 			bool isCPU = mChara1.IsCPU;
 			string dollName = mChara1.DollName;
 			Object.Destroy(mChara1.gameObject);
-			GameObject gameObject = new GameObject();
+			GameObject charaObject = new GameObject();
 			// Swaps to the other character while keeping the player slot and CPU flag.
 			switch (dollName)
 			{
 			case "Tomoko":
-				mChara1 = gameObject.AddComponent<Tsukiko>();
+				mChara1 = charaObject.AddComponent<Tsukiko>();
 				break;
 			case "Tsukiko":
-				mChara1 = gameObject.AddComponent<Tomoko>();
+				mChara1 = charaObject.AddComponent<Tomoko>();
 				break;
 			}
 			mChara1.setPlayer(0);
@@ -100,22 +100,22 @@ public class Root : MonoBehaviour
 		if (Input.GetKeyDown(KeyCode.Alpha2))
 		{
 			mChara1.Enemy = null;
-			bool isCPU2 = mChara2.IsCPU;
-			string dollName2 = mChara2.DollName;
+			bool isCPU = mChara2.IsCPU;
+			string dollName = mChara2.DollName;
 			Object.Destroy(mChara2.gameObject);
-			GameObject gameObject2 = new GameObject();
-			switch (dollName2)
+			GameObject charaObject = new GameObject();
+			switch (dollName)
 			{
 			case "Tomoko":
 			case "Tomoko_2P":
-				mChara2 = gameObject2.AddComponent<Tsukiko>();
+				mChara2 = charaObject.AddComponent<Tsukiko>();
 				break;
 			case "Tsukiko":
-				mChara2 = gameObject2.AddComponent<Tomoko>();
+				mChara2 = charaObject.AddComponent<Tomoko>();
 				break;
 			}
 			mChara2.setPlayer(1);
-			mChara2.IsCPU = isCPU2;
+			mChara2.IsCPU = isCPU;
 			mChara1.Enemy = mChara2;
 			mChara2.Enemy = mChara1;
 		}
