@@ -73,42 +73,42 @@ public class Tomoko : CharaBase
 		registCollisionParent(CollisionLeg1 , getPart("LegL2"));
 		registCollisionParent(CollisionLeg2 , getPart("LegR2"));
 
-		setApplyBloodParts_(0 , getPart("FrontHair"));
-		setApplyBloodParts_(0 , getPart("Head"));
-		setApplyBloodParts_(0 , getPart("Neck"));
-		setApplyBloodParts_(0 , getPart("BodyTop"));
-		setApplyBloodParts_(0 , getPart("BodyMid"));
-		setApplyBloodParts_(0 , getPart("ArmL1"));
-		setApplyBloodParts_(0 , getPart("ArmR1"));
+		setApplyBloodParts_(cHead , getPart("FrontHair"));
+		setApplyBloodParts_(cHead , getPart("Head"));
+		setApplyBloodParts_(cHead , getPart("Neck"));
+		setApplyBloodParts_(cHead , getPart("BodyTop"));
+		setApplyBloodParts_(cHead , getPart("BodyMid"));
+		setApplyBloodParts_(cHead , getPart("ArmL1"));
+		setApplyBloodParts_(cHead , getPart("ArmR1"));
 
 		
 		//あざ反応パーツ登録
-		setApplyAzaParts_(0 , getPart("Head"));
-		setApplyAzaParts_(0 , getPart("Neck"));
+		setApplyAzaParts_(cHead , getPart("Head"));
+		setApplyAzaParts_(cHead , getPart("Neck"));
 
 		//よごれ反応パーツ登録
-		setApplyYogoreParts_(0 , getPart("FrontHair"));
-		setApplyYogoreParts_(1 , getPart("ArmL1"));
-		setApplyYogoreParts_(1 , getPart("ArmL2"));
+		setApplyYogoreParts_(cHead , getPart("FrontHair"));
+		setApplyYogoreParts_(cBody , getPart("ArmL1"));
+		setApplyYogoreParts_(cBody , getPart("ArmL2"));
         
-        setApplyAzaParts_ ( 1 , getPart ( "HandL" ) );
-		setApplyYogoreParts_(1, getPart("ArmR1"));
-		setApplyYogoreParts_(1, getPart("ArmR2"));
+        setApplyAzaParts_ ( cBody , getPart ( "HandL" ) );
+		setApplyYogoreParts_(cBody, getPart("ArmR1"));
+		setApplyYogoreParts_(cBody, getPart("ArmR2"));
 
-        setApplyAzaParts_ ( 1 , getPart ( "HandR" ) );
-		setApplyYogoreParts_(1, getPart("BodyTop"));
-		setApplyYogoreParts_(1, getPart("BodyMid"));
-		setApplyYogoreParts_(1, getPart("BodyBottom"));
+        setApplyAzaParts_ ( cBody , getPart ( "HandR" ) );
+		setApplyYogoreParts_(cBody, getPart("BodyTop"));
+		setApplyYogoreParts_(cBody, getPart("BodyMid"));
+		setApplyYogoreParts_(cBody, getPart("BodyBottom"));
 
-		setApplyYogoreParts_(2, getPart("LegL1"));
-		setApplyYogoreParts_(2, getPart("LegL2"));
-		setApplyYogoreParts_(2, getPart("FootL"));
-		setApplyYogoreParts_(2, getPart("FootL2"));
+		setApplyYogoreParts_(cLeg1, getPart("LegL1"));
+		setApplyYogoreParts_(cLeg1, getPart("LegL2"));
+		setApplyYogoreParts_(cLeg1, getPart("FootL"));
+		setApplyYogoreParts_(cLeg1, getPart("FootL2"));
 
-		setApplyYogoreParts_(3, getPart("LegR1"));
-		setApplyYogoreParts_(3, getPart("LegR2"));
-		setApplyYogoreParts_(3, getPart("FootR"));
-		setApplyYogoreParts_(3, getPart("FootR2"));
+		setApplyYogoreParts_(cLeg2, getPart("LegR1"));
+		setApplyYogoreParts_(cLeg2, getPart("LegR2"));
+		setApplyYogoreParts_(cLeg2, getPart("FootR"));
+		setApplyYogoreParts_(cLeg2, getPart("FootR2"));
 
 
 		// PostStart runs after all parts are registered and before the damage motion lists below
@@ -116,13 +116,13 @@ public class Tomoko : CharaBase
 		PostStart();
 
 		// Indices 1 to 3 get light damage motions here; index 0 gets none in this method.
-		MotionDamageCommonLight [1].Add( "Damage_Head_Light_00" );
-		MotionDamageCommonLight [2].Add( "Damage_Head_Light_00" );
-		MotionDamageCommonLight [3].Add( "Damage_Head_Light_00" );
+		MotionDamageCommonLight [cBody].Add( "Damage_Head_Light_00" );
+		MotionDamageCommonLight [cLeg1].Add( "Damage_Head_Light_00" );
+		MotionDamageCommonLight [cLeg2].Add( "Damage_Head_Light_00" );
 
-		MotionDamageCommonHard [1].Add( "Damage_Body_Hard_00" );		
-		MotionDamageCommonHard [2].Add( "Damage_Leg_Hard_00" );
-		MotionDamageCommonHard [3].Add( "Damage_Leg_Hard_00" );
+		MotionDamageCommonHard [cBody].Add( "Damage_Body_Hard_00" );		
+		MotionDamageCommonHard [cLeg1].Add( "Damage_Leg_Hard_00" );
+		MotionDamageCommonHard [cLeg2].Add( "Damage_Leg_Hard_00" );
 	}
 
 
@@ -133,20 +133,20 @@ public class Tomoko : CharaBase
 		Vector2    pos	=	Vector2.zero;
 		switch( kind )
 		{
-            case 0:
+            case cHead:
 		            pos				=	getPart( getHeadIndex() ).Position;
 			        changeMotion( "ParryTop"	, 0, 1, false );
 				    // A top parry stuns the enemy for 20, twice the 10 given for mid and low
 				    // parries.
 				    Enemy.setParryStun(20);
                     break;
-            case 1:
+            case cBody:
                     changeMotion( "ParryMid"	, 0, 1, false );
 			        pos				=	getPart( getBodyIndex () ).Position;
 				    Enemy.setParryStun(10);
                     break;
-            case 2     :
-            case 3	   :
+            case cLeg1:
+            case cLeg2:
 		            changeMotion( "ParryLow"	, 0, 1, false );
 			        pos				=	getPart( getLegLIndex () ).Position;
 					Enemy.setParryStun(10);
@@ -154,7 +154,7 @@ public class Tomoko : CharaBase
 		}
 		ParticleMgr.Emit( new CreateArgs( )
 		{
-			ImageIndex			=	4,
+			ImageIndex			=	Particle.Type_Light,
 			Position			=	new MinMaxVector3( pos ),
 			Speed				=	new MinMaxVector3( Vector3.zero ),			
 			Life				=	new MinMaxFloat( 6, 10 ),
@@ -175,18 +175,18 @@ public class Tomoko : CharaBase
 		Vector2	pos	=	Vector2.zero;
 		switch( kind )
 		{
-			case 0:
+			case cHead:
 					CameraSetting.setQuake(5 , 1);	//@brief 画面ブレ設定
 		            pos				=	getPart( getHeadIndex() ).Position;
 			        changeMotion( "GuardTop"	, 0, 1, false );
 			        break;
-            case 1:
+            case cBody:
 					CameraSetting.setQuake(2 , 0.5f);	//@brief 画面ブレ設定
 		            changeMotion( "GuardMid"	, 0, 1, false );
 			        pos				=	getPart( getBodyIndex () ).Position;
 			        break;
-            case 2:
-            case 3:
+            case cLeg1:
+            case cLeg2:
 					CameraSetting.setQuake(2 , 0.5f);	//@brief 画面ブレ設定
 		            // The start argument Random.Range(0, 2) gives 0 or 1, because the int overload
 		            // excludes the upper bound.
@@ -196,7 +196,7 @@ public class Tomoko : CharaBase
 		}
 		ParticleMgr.Emit( new CreateArgs( )
 		{
-			ImageIndex			=	4,
+			ImageIndex			=	Particle.Type_Light,
 			Position			=	new MinMaxVector3( pos ),
 			Speed				=	new MinMaxVector3( Vector3.zero ),			
 			Life				=	new MinMaxFloat( 3 , 6 ),
@@ -231,8 +231,7 @@ public class Tomoko : CharaBase
 		{
 			float	rate		=	0.075f;
 			float	angle		=	1.0f;
-			DownState	CurState	=	CurrentDownState;
-			if( CurState != DownState.None )
+			if( CurrentDownState != DownState.None )
 			{
 				rate	=	0.15f;
 				angle	=	2.0f;
@@ -261,18 +260,18 @@ public class Tomoko : CharaBase
 
 			if( Enemy && Enemy.IsReady )
 			{
-				bool	eye		=	false;
+				bool	bDead		=	false;
 				// A negative life in any of the four slots stops the eye offset and resets it to
 				// zero.
-				for( int k = 0 ; k < 4 ; k ++)
+				for( int k = 0 ; k < cNum ; k ++)
 				{
 					if( getLife( k ) < 0 )
 					{
-						eye		=	true;
+						bDead		=	true;
 						break;
 					}
 				}
-				if( !eye )
+				if( !bDead )
 				{
 					// Head height difference times 0.05, clamped to ±3. For example, a 100 unit
 					// gap gives 5, which is clamped to 3.
@@ -301,12 +300,12 @@ public class Tomoko : CharaBase
 		}
 
 		#region 奥手側の当たり判定
-		bool	RemakeOn	=	false;
+		bool	isAttackFrame	=	false;
 		if( CurrentMotionEvent != null )
 		{
-			// RemakeOn gates the strikeCollision_ calls in the next switch, so hits land only on
+			// isAttackFrame gates the strikeCollision_ calls in the next switch, so hits land only on
 			// frames whose motion event contains "Attack".
-			RemakeOn	=	CurrentMotionEvent.Contains( "Attack" );
+			isAttackFrame	=	CurrentMotionEvent.Contains( "Attack" );
 			if( CurrentMotionEvent.Contains( "LightSwing" ) )
 			{
 				playSound( LightSwingSound[ Random.Range( 0 , LightSwingSound.Count ) ] );
@@ -327,7 +326,7 @@ public class Tomoko : CharaBase
 
 
 
-		// This switch uses MotionName as it was read before input and the template check, not any
+		// This switch uses MotionName as it was read before the template check, not any
 		// motion changed since.
 		switch(  MotionName )
 		{
@@ -341,7 +340,7 @@ public class Tomoko : CharaBase
 			case "Punch1":
 				{
 					addTsukare( 0.01f );
-					if( RemakeOn )
+					if( isAttackFrame )
 					{
 						strikeCollision_( getHandLIndex() , 25 , 30 , 2);
 					}
@@ -350,7 +349,7 @@ public class Tomoko : CharaBase
 			case "Punch2":
 				{
 					addTsukare( 0.01f );
-					if( RemakeOn )
+					if( isAttackFrame )
 					{
 						strikeCollision_( getHandRIndex() , 50 , 30 , 2);
 					}
@@ -359,7 +358,7 @@ public class Tomoko : CharaBase
 			case "PunchUpper":
 				{
 					addTsukare( 0.01f);
-					if( RemakeOn )
+					if( isAttackFrame )
 					{
 						strikeCollision_( getHandLIndex() , 50 , 30 , 3);
 					}
@@ -368,7 +367,7 @@ public class Tomoko : CharaBase
 			case "KickLow":
 				{
 					addTsukare( 0.02f );
-					if( RemakeOn )
+					if( isAttackFrame )
 					{
 						strikeCollision_( getFootLIndex() , 50 , 30 , 2);
 					}
@@ -377,7 +376,7 @@ public class Tomoko : CharaBase
 			case "KickMid":
 				{
 					addTsukare( 0.02f );
-					if( RemakeOn )
+					if( isAttackFrame )
 					{
 						strikeCollision_( getFootLIndex() , 50 , 30 , 2);
 					}
@@ -386,7 +385,7 @@ public class Tomoko : CharaBase
 			case "KickMae":
 				{
 					addTsukare( 0.04f) ;
-					if( RemakeOn )
+					if( isAttackFrame )
 					{
 						strikeCollision_( getFootLIndex() , 100 , 30 , 3);
 					}
@@ -395,7 +394,7 @@ public class Tomoko : CharaBase
 			case "KickHigh":
 				{
 					addTsukare( 0.04f );
-					if( RemakeOn )
+					if( isAttackFrame )
 					{
 						strikeCollision_( getFootLIndex() , 100 , 30 , 2);
 					}

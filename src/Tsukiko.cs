@@ -146,40 +146,40 @@ public class Tsukiko : CharaBase
 
         // The first argument groups the parts into zones 0 to 3 (head, arms and upper body, left
         // leg, right leg), matching the four zones used by mParryThreshold and getLife.
-        setApplyBloodParts_(0, getPart("FrontHair"));
-        setApplyBloodParts_(0, getPart("Head"));
-        setApplyBloodParts_(0, getPart("Neck"));
-        setApplyBloodParts_(0, getPart("BodyTop"));
-        setApplyBloodParts_(0, getPart("BodyMid"));
-        setApplyBloodParts_(0, getPart("ArmL1"));
-        setApplyBloodParts_(0, getPart("ArmR1"));
+        setApplyBloodParts_(cHead, getPart("FrontHair"));
+        setApplyBloodParts_(cHead, getPart("Head"));
+        setApplyBloodParts_(cHead, getPart("Neck"));
+        setApplyBloodParts_(cHead, getPart("BodyTop"));
+        setApplyBloodParts_(cHead, getPart("BodyMid"));
+        setApplyBloodParts_(cHead, getPart("ArmL1"));
+        setApplyBloodParts_(cHead, getPart("ArmR1"));
 
-        setApplyAzaParts_(0, getPart("Head"));
-        setApplyAzaParts_(0, getPart("Neck"));
+        setApplyAzaParts_(cHead, getPart("Head"));
+        setApplyAzaParts_(cHead, getPart("Neck"));
 
-        setApplyYogoreParts_(0, getPart("FrontHair"));
+        setApplyYogoreParts_(cHead, getPart("FrontHair"));
 
-        setApplyAzaParts_(1, getPart("ArmL1"));
-        setApplyAzaParts_(1, getPart("ArmL2"));
-        setApplyAzaParts_(1, getPart("HandL"));
-        setApplyAzaParts_(1, getPart("ArmR1"));
-        setApplyAzaParts_(1, getPart("ArmR2"));
-        setApplyAzaParts_(1, getPart("HandR"));
-        setApplyYogoreParts_(1, getPart("BodyTop"));
-        setApplyYogoreParts_(1, getPart("BodyMid"));
-        setApplyYogoreParts_(1, getPart("BodyBottom"));
+        setApplyAzaParts_(cBody, getPart("ArmL1"));
+        setApplyAzaParts_(cBody, getPart("ArmL2"));
+        setApplyAzaParts_(cBody, getPart("HandL"));
+        setApplyAzaParts_(cBody, getPart("ArmR1"));
+        setApplyAzaParts_(cBody, getPart("ArmR2"));
+        setApplyAzaParts_(cBody, getPart("HandR"));
+        setApplyYogoreParts_(cBody, getPart("BodyTop"));
+        setApplyYogoreParts_(cBody, getPart("BodyMid"));
+        setApplyYogoreParts_(cBody, getPart("BodyBottom"));
 
-        setApplyYogoreParts_(2, getPart("LegL1"));
-        setApplyYogoreParts_(2, getPart("LegL2"));
-        setApplyYogoreParts_(2, getPart("FootL"));
-        setApplyYogoreParts_(2, getPart("FootL2"));
-        setApplyYogoreParts_(2, getPart("FootL3"));
+        setApplyYogoreParts_(cLeg1, getPart("LegL1"));
+        setApplyYogoreParts_(cLeg1, getPart("LegL2"));
+        setApplyYogoreParts_(cLeg1, getPart("FootL"));
+        setApplyYogoreParts_(cLeg1, getPart("FootL2"));
+        setApplyYogoreParts_(cLeg1, getPart("FootL3"));
 
-        setApplyYogoreParts_(3, getPart("LegR1"));
-        setApplyYogoreParts_(3, getPart("LegR2"));
-        setApplyYogoreParts_(3, getPart("FootR"));
-        setApplyYogoreParts_(3, getPart("FootR2"));
-        setApplyYogoreParts_(3, getPart("FootR3"));
+        setApplyYogoreParts_(cLeg2, getPart("LegR1"));
+        setApplyYogoreParts_(cLeg2, getPart("LegR2"));
+        setApplyYogoreParts_(cLeg2, getPart("FootR"));
+        setApplyYogoreParts_(cLeg2, getPart("FootR2"));
+        setApplyYogoreParts_(cLeg2, getPart("FootR3"));
 
         // PostStart runs before the damage motion lists are filled and the parry thresholds are
         // set, so anything it does sees the base class defaults.
@@ -187,17 +187,17 @@ public class Tsukiko : CharaBase
 
         // Zone 0 gets no extra entries here; zones 1 to 3 each add one light and one hard damage
         // motion to whatever the base class lists already hold.
-        MotionDamageCommonLight[1].Add("Damage_Head_Light_00");
-        MotionDamageCommonLight[2].Add("Damage_Head_Light_00");
-        MotionDamageCommonLight[3].Add("Damage_Head_Light_00");
-        MotionDamageCommonHard[1].Add("Damage_Body_Hard_00");
-        MotionDamageCommonHard[2].Add("Damage_Leg_Hard_00");
-        MotionDamageCommonHard[3].Add("Damage_Leg_Hard_00");
+        MotionDamageCommonLight[cBody].Add("Damage_Head_Light_00");
+        MotionDamageCommonLight[cLeg1].Add("Damage_Head_Light_00");
+        MotionDamageCommonLight[cLeg2].Add("Damage_Head_Light_00");
+        MotionDamageCommonHard[cBody].Add("Damage_Body_Hard_00");
+        MotionDamageCommonHard[cLeg1].Add("Damage_Leg_Hard_00");
+        MotionDamageCommonHard[cLeg2].Add("Damage_Leg_Hard_00");
 
-        mParryThreshold[0] = 60;
-        mParryThreshold[1] = 60;
-        mParryThreshold[2] = 60;
-        mParryThreshold[3] = 60;
+        mParryThreshold[cHead] = 60;
+        mParryThreshold[cBody] = 60;
+        mParryThreshold[cLeg1] = 60;
+        mParryThreshold[cLeg2] = 60;
     }
 
     /// <summary>
@@ -212,11 +212,11 @@ public class Tsukiko : CharaBase
         {
             // Head and body parries choose between two motions at 50/50 and start on a random key
             // frame from 0 to 2, since Random.Range with int arguments excludes the maximum.
-            case 0: pos = getPart(getHeadIndex()).Position; if (Random.Range(0, 100) < 50) { changeMotion("ParryTop", Random.Range(0, 3), 1.0f); } else { changeMotion("ParryTop2", Random.Range(0, 3), 1.0f); }; break;
-            case 1: if (Random.Range(0, 100) < 50) { changeMotion("ParryMid", Random.Range(0, 3), 1.0f); } else { changeMotion("ParryMid2", Random.Range(0, 3), 1.0f); }; pos = getPart(getBodyIndex()).Position; break;
+            case cHead: pos = getPart(getHeadIndex()).Position; if (Random.Range(0, 100) < 50) { changeMotion("ParryTop", Random.Range(0, 3), 1.0f); } else { changeMotion("ParryTop2", Random.Range(0, 3), 1.0f); } break;
+            case cBody: if (Random.Range(0, 100) < 50) { changeMotion("ParryMid", Random.Range(0, 3), 1.0f); } else { changeMotion("ParryMid2", Random.Range(0, 3), 1.0f); } pos = getPart(getBodyIndex()).Position; break;
             // Zones 2 and 3 both use the left leg position for the effect, whichever leg was
             // struck.
-            case 2: case 3: changeMotion("ParryLow", 0, 1.0f); pos = getPart(getLegLIndex()).Position; break;
+            case cLeg1: case cLeg2: changeMotion("ParryLow", 0, 1.0f); pos = getPart(getLegLIndex()).Position; break;
         }
 
         // A just-parry rate below 0.15 gives a 30 frame stun; anything else, including an
@@ -259,9 +259,9 @@ public class Tsukiko : CharaBase
 
         switch (kind)
         {
-            case 0: CameraSetting.setQuake(5, 1);  pos = getPart(getHeadIndex()).Position; changeMotion("GuardTop", 0, 1.0f); break;
-            case 1: CameraSetting.setQuake(2, 0.5f); changeMotion("GuardMid", 0, 1.0f); pos = getPart(getBodyIndex()).Position; break;
-            case 2: case 3: CameraSetting.setQuake(2, 0.5f); changeMotion("GuardLow", Random.Range(0, 2), 1); pos = getPart(getLegLIndex()).Position; break;
+            case cHead: CameraSetting.setQuake(5, 1);  pos = getPart(getHeadIndex()).Position; changeMotion("GuardTop", 0, 1.0f); break;
+            case cBody: CameraSetting.setQuake(2, 0.5f); changeMotion("GuardMid", 0, 1.0f); pos = getPart(getBodyIndex()).Position; break;
+            case cLeg1: case cLeg2: CameraSetting.setQuake(2, 0.5f); changeMotion("GuardLow", Random.Range(0, 2), 1); pos = getPart(getLegLIndex()).Position; break;
         }
 
         ParticleMgr.Emit(new CreateArgs
@@ -333,7 +333,7 @@ public class Tsukiko : CharaBase
             {
                 bool bDead = false;
 
-                for (int i = 0; i < 4; ++i)
+                for (int i = 0; i < cNum; ++i)
                 {
                     if (getLife(i) < 0) { bDead = true; break; }
                 }
