@@ -760,8 +760,8 @@ namespace MelbeFen.Doll
 			// レイヤの変更
 			foreach (Parts p in mProcessList)
 			{
-				// Layer 8 matches the layer that Start assigns to the doll itself.
-				p.gameObject.layer = 8;
+				// The parts take the layer that Start assigns to the doll itself.
+				p.gameObject.layer = (int)Layer.LayerId.Character;
 			}
 		}
 
@@ -1000,7 +1000,7 @@ namespace MelbeFen.Doll
 			}
 
 			// レイヤの変更
-			gameObject.layer = 8;
+			gameObject.layer = (int)Layer.LayerId.Character;
 
 			// 人型の表示順序を決める
 			DollOrder = -1;
@@ -1336,10 +1336,6 @@ namespace MelbeFen.Doll
 		{
 			if (parts.Parent != null)
 			{
-				// The interval to the next key is converted from motion steps into frames at the
-				// play speed; a zero-length span is treated as 1 so the per-frame difference below
-				// never divides by zero. For example, keys at steps 10 and 30 at speed 1.0 give 20
-				// frames of interpolation.
 				Parts parent = parts.Parent;
 
 				// 親をまず処理するようにする
@@ -1380,11 +1376,11 @@ namespace MelbeFen.Doll
 						while (!sr.EndOfStream)
 						{
 							// 1行分のパスを取得
-							string path2 = sr.ReadLine();
+							string mot_path = sr.ReadLine();
 
 							// モーションを読み込む
 							MotionData mot = new MotionData();
-							mot.load(("data/Doll/" + DollName + "/" + path2), template_data);
+							mot.load(("data/Doll/" + DollName + "/" + mot_path), template_data);
 
 							// モーションを保持
 							mMotionList.Add(mot);
@@ -1550,6 +1546,10 @@ namespace MelbeFen.Doll
 						}
 
 						// 次ステップまでの時間を設定
+						// The interval to the next key is converted from motion steps into frames at the
+						// play speed; a zero-length span is treated as 1 so the per-frame difference below
+						// never divides by zero. For example, keys at steps 10 and 30 at speed 1.0 give 20
+						// frames of interpolation.
 						float step = (mot.getStep(key_to) - mot.getStep(key_from));
 						if (step == 0) { step = 1; }
 						step /= mMotionPlaySpeed;
