@@ -384,7 +384,7 @@ namespace MelbeFen.Doll.Motion
         }
 
         // テンプレートデータやデフォルトのパーツの値をセットする
-        private void setPartDefualtValue_(int part_index, int keyframe, MotionData template_data = null, int template_index = 0)
+        private void setPartDefaultValue_(int part_index, int keyframe, MotionData template_data = null, int template_index = 0)
         {
             PartData target = mPartsData[part_index][keyframe];
 
@@ -436,8 +436,6 @@ namespace MelbeFen.Doll.Motion
             // テンプレートのデータを適用
             if (template_data != null)
             {
-                int key_length = template_data.getKeyLength();
-
                 int template_index = 0;
 
                 foreach (var parts_node in node.getChild())
@@ -450,7 +448,7 @@ namespace MelbeFen.Doll.Motion
                 }
 
 
-                setPartDefualtValue_(part_index, keyframe, template_data, template_index);
+                setPartDefaultValue_(part_index, keyframe, template_data, template_index);
 
             }
 
@@ -618,7 +616,7 @@ namespace MelbeFen.Doll.Motion
                     if (template_data != null && parts_i < template_data.getPartsNum())
                     {
                         int key_length = template_data.getKeyLength();
-                        // Uses the same wrapping as setPartDefualtValue_, so the saved difference
+                        // Uses the same wrapping as setPartDefaultValue_, so the saved difference
                         // matches the base the loader will rebuild.
                         template_data_partdata = template_data.mPartsData[parts_i][template_num % key_length];
                     }
@@ -635,7 +633,7 @@ namespace MelbeFen.Doll.Motion
 
                     saveRawPartData_(ref node_parts, "Angle", keyframe_data.Angle, template_data_partdata != null ? template_data_partdata.Angle : 0);
                     saveRawPartData_(ref node_parts, "Order", keyframe_data.Order, template_data_partdata != null ? template_data_partdata.Order : 0);
-                    // -90 matches the RagDollGravDir default in setPartDefualtValue_; both must
+                    // -90 matches the RagDollGravDir default in setPartDefaultValue_; both must
                     // change together or saved files change meaning.
                     saveRawPartData_(ref node_parts, "RagDollGravDir", keyframe_data.RagDollGravDir, template_data_partdata != null ? template_data_partdata.RagDollGravDir : -90f);
 
@@ -696,11 +694,11 @@ namespace MelbeFen.Doll.Motion
                 var pd = new PartData();
                 v.Add(pd);
 
-                // setPartDefualtValue_ writes into the entry just added, so v.Add must happen
+                // setPartDefaultValue_ writes into the entry just added, so v.Add must happen
                 // first.
                 if (template_data != null && index < template_data.getPartsNum())
                 {
-                    setPartDefualtValue_(index, i, template_data);
+                    setPartDefaultValue_(index, i, template_data);
                 }
                 else
                 {
@@ -719,30 +717,26 @@ namespace MelbeFen.Doll.Motion
         /// </summary>
         public void addKeyFrame(bool is_set_step, MotionData template_data)
         {
-            var key_data = new BaseData { };
+            var key_data = new BaseData();
             mBaseData.Add(key_data);
 
-            int key_num = mBaseData.Count;
-            int key_index = key_num - 1;
+            int key_index = mBaseData.Count - 1;
 
             // With is_set_step the new step is one past the previous one, for example 10 becomes
             // 11; this needs at least one existing keyframe, or the index is -1.
             if (is_set_step)
             {
 
-                int back_step_value = mBaseData[key_index - 1].Step;
-
-                key_data.Step = back_step_value + 1;
+                key_data.Step = mBaseData[key_index - 1].Step + 1;
             }
 
             int i = 0;
             foreach (var parts_data in mPartsData)
             {
-                var new_parts_data = new PartData();
-                mPartsData[i].Add(new_parts_data);
+                mPartsData[i].Add(new PartData());
 
                 // パーツデータ
-                setPartDefualtValue_(i, key_index, template_data);
+                setPartDefaultValue_(i, key_index, template_data);
 
                 ++i;
             }

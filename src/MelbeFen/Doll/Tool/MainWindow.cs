@@ -207,9 +207,9 @@ namespace MelbeFen.Doll.Tool
 					if( editMotion.getKeyLength() > 1 ){
 						// The timeline is normalised to the last key's step; for steps 0, 30, 60
 						// the ticks fall at x 0, 128 and 256 of the 256-pixel bar.
-						float max = (float)editMotion.getStep(editMotion.getKeyLength()-1);
+						float max = editMotion.getStep(editMotion.getKeyLength()-1);
 						for( int i = 0, imax = editMotion.getKeyLength(); i < imax; ++i ){
-							float s = (float)editMotion.getStep(i) / max;
+							float s = editMotion.getStep(i) / max;
 							GUI.DrawTexture(addGUIRect_(p + new Vector2(256 * s, 0), new Vector2(1, lineSize)), mLineTexture);
 						}
 

@@ -75,7 +75,6 @@ namespace MelbeFen.Doll.Tool
 				}
 
 				mScroll = GUI.BeginScrollView(outer, mScroll, inner);
-				Vector2 sp2 = p;
 				for( int i = 0, imax = doll.getPartsNum(); i < imax; ++i ){
 					var bp = p;
 
@@ -121,8 +120,7 @@ namespace MelbeFen.Doll.Tool
 						// The texture lookup runs only while the box has focus, so the part's
 						// texture is set only from the user's own typing.
 						if( ibt.isFocus() ){
-							var tex = doll.searchTexture(texturePath);
-							part.Texture = tex;
+							part.Texture = doll.searchTexture(texturePath);
 						}
 					}
 
@@ -132,14 +130,14 @@ namespace MelbeFen.Doll.Tool
 					// not follow the width of the first column.
 					p.x = 192;
 					bool isBaseDoll = part.IsBaseDoll;
-					var ib3 = mPartsInfoList[i].IsBaseDoll;
-					if( addInputBox_(64, 64, ref p, ref ib3, ref isBaseDoll, "素体", false) ){
+					var ibb = mPartsInfoList[i].IsBaseDoll;
+					if( addInputBox_(64, 64, ref p, ref ibb, ref isBaseDoll, "素体", false) ){
 						part.IsBaseDoll = isBaseDoll;
 					}
 
 					bool isApplyParentScale = part.IsApplyParentScale;
-					var ib4 = mPartsInfoList[i].IsApplyParentScale;
-					if( addInputBox_(64, 64, ref p, ref ib4, ref isApplyParentScale, "スケール追従", false) ){
+					var ibs = mPartsInfoList[i].IsApplyParentScale;
+					if( addInputBox_(64, 64, ref p, ref ibs, ref isApplyParentScale, "スケール追従", false) ){
 						part.IsApplyParentScale = isApplyParentScale;
 					}
 					p = bp;
