@@ -1,4 +1,3 @@
-using Bro = MelbeFen.Map;
 using UnityEngine;
 
 namespace MelbeFen.Collision
@@ -186,7 +185,7 @@ namespace MelbeFen.Collision
                             var ray = Physics2D.Raycast(pos, dir, dir.magnitude, mask);
                             if (ray.collider != null)
                             {
-                                var floor = ray.collider.gameObject.GetComponent<Bro.Floor>();
+                                var floor = ray.collider.gameObject.GetComponent<Map.Floor>();
                                 // 壁ならまだしも、床に埋まること無いやろ
                                 if (floor != null && floor.IsWall)
                                 {
@@ -220,7 +219,7 @@ namespace MelbeFen.Collision
                                 ray = Physics2D.Raycast(pos, Vector2.down, this.AirCheckRayLength + floor_detectionDelta, mask);
                                 if (ray.collider != null)
                                 {
-                                    var floor = ray.collider.gameObject.GetComponent<Bro.Floor>();
+                                    var floor = ray.collider.gameObject.GetComponent<Map.Floor>();
                                     // 壁ならまだしも、床に埋まること無いやろ
                                     if (floor != null && !floor.IsWall)
                                     {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Bro = MelbeFen.Map;
 
 namespace MelbeFen.Collision
 {
@@ -17,7 +16,7 @@ namespace MelbeFen.Collision
         private Rigidbody2D mRigidbody;
         protected Collider2D mCollider;
 
-        protected Bro.Floor mContactFloor;
+        protected Map.Floor mContactFloor;
 
         public float AirCheckRayLength { get; protected set; } = 1.0f;
 
@@ -50,7 +49,7 @@ namespace MelbeFen.Collision
         }
 
         /** コンタクトしている床 */
-        public Bro.Floor getContactFloor() { return this.mContactFloor; }
+        public Map.Floor getContactFloor() { return this.mContactFloor; }
 
         /** 空中にいるか */
         public bool IsAir { get; private set; }
@@ -108,7 +107,7 @@ namespace MelbeFen.Collision
             var ray = Physics2D.Raycast(this.getRigidbody().position, Vector2.down, this.AirCheckRayLength, mask);
             if (ray.collider != null)
             {
-                var floor = ray.collider.gameObject.GetComponent<Bro.Floor>();
+                var floor = ray.collider.gameObject.GetComponent<Map.Floor>();
                 if (floor != null && !floor.IsWall)
                 {
                     this.mContactFloor = floor;

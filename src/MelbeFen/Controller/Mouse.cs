@@ -220,8 +220,6 @@ namespace MelbeFen.Controller
 				// same pass.
 				mClickPosInfo[i].IsEndDrag = false;
 
-				var buttonID = i;
-
 				// Push, press and release are checked in that order so that a click starting this
 				// frame records its start before its end.
 				if (IsPushMouse((Button)i))
@@ -229,12 +227,12 @@ namespace MelbeFen.Controller
                     mClickPosInfo[i].push();
 				}
 
-				if (IsPressMouse((Button)buttonID))
+				if (IsPressMouse((Button)i))
 				{
                     mClickPosInfo[i].press();
 				}
 
-				if (IsReleaseMouse((Button)buttonID))
+				if (IsReleaseMouse((Button)i))
 				{
                     mClickPosInfo[i].release();
 				}

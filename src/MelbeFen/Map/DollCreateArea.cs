@@ -73,7 +73,6 @@ namespace MelbeFen.Map
 
 		public override Util.Param getParam(string param, Util.Param set_val = null)
 		{
-			Util.Param ret = new Util.Param();
 			switch (param)
 			{
 			case "DollName":

@@ -46,7 +46,7 @@ namespace MelbeFen.Map
 		public Floor rayCastFloor(ref HitInfo info, Vector3 pos, Vector3 vec)
 		{
 			var mask = Collision.Layer.GetLayerMask(Collision.Layer.LayerId.Floor);
-			var ray = Physics2D.Raycast((Vector2)pos, (Vector2)vec, vec.magnitude, mask);
+			var ray = Physics2D.Raycast(pos, vec, vec.magnitude, mask);
 			if (ray.collider == null)
 			{
 				return null;

@@ -89,15 +89,11 @@ namespace MelbeFen.Object
 			var p2 = getBL();
 			var p3 = getBR();
 
-			// Frame 0 must be loaded; Texture must not be null here.
-			int width = Texture.getImage(0).width;
-			int height = Texture.getImage(0).height;
-
 			// The point counts as inside only when all four edge dot products are negative.
-			float step_p0_p1 = Math.dotProduct(pos - new Vector3(p0.x, p0.y), (Vector3)(p0 - p2));
-			float step_p1_p0 = Math.dotProduct(pos - new Vector3(p1.x, p1.y), (Vector3)(p1 - p0));
-			float step_p2_p3 = Math.dotProduct(pos - new Vector3(p2.x, p2.y), (Vector3)(p2 - p3));
-			float step_p3_p2 = Math.dotProduct(pos - new Vector3(p3.x, p3.y), (Vector3)(p3 - p1));
+			float step_p0_p1 = Math.dotProduct(pos - new Vector3(p0.x, p0.y), p0 - p2);
+			float step_p1_p0 = Math.dotProduct(pos - new Vector3(p1.x, p1.y), p1 - p0);
+			float step_p2_p3 = Math.dotProduct(pos - new Vector3(p2.x, p2.y), p2 - p3);
+			float step_p3_p2 = Math.dotProduct(pos - new Vector3(p3.x, p3.y), p3 - p1);
 
 			if(step_p0_p1 < 0.0f && step_p1_p0 < 0.0f && step_p2_p3 < 0.0f && step_p3_p2 < 0.0f)
 			{
@@ -111,8 +107,8 @@ namespace MelbeFen.Object
 		{
 			int width = Texture.getImage(0).width;
 			int height = Texture.getImage(0).height;
-			var size = new Vector2((float)width, (float)height);
-			var scale_size = new Vector2((float)size.x * Scale.x, (float)size.y * Scale.y);
+			var size = new Vector2(width, height);
+			var scale_size = new Vector2(size.x * Scale.x, size.y * Scale.y);
 			// The rect uses frame 0's size times Scale, shifted by the pivot and moved down by the
 			// scaled height.
 			return new Rect(new Vector2(Position.x, Position.y) - Texture.Pivot - new Vector2(0, scale_size.y), scale_size);
@@ -123,52 +119,48 @@ namespace MelbeFen.Object
 			var size = Texture.getImage(0).texelSize;
 			// This is the left/top edge offset from the pivot and center, before scale and
 			// rotation.
-			float ok_x = -Texture.Pivot.x * size.x - Texture.Center.x;
-			float ok_y = -Texture.Pivot.y * size.y - Texture.Center.y;
-			int width = Texture.getImage(0).width;
-			int height = Texture.getImage(0).height;
+			float ofs_x = -Texture.Pivot.x * size.x - Texture.Center.x;
+			float ofs_y = -Texture.Pivot.y * size.y - Texture.Center.y;
 
 			// The local x offset is rotated by Angle and the local y offset by Angle - 90.
-			float x = Position.x + (Math.lengthdir_x(ok_x * Scale.x, Angle) + Math.lengthdir_x(ok_y * Scale.y, Angle - 90));
-			float y = Position.y + (Math.lengthdir_y(ok_x * Scale.x, Angle) + Math.lengthdir_y(ok_y * Scale.y, Angle - 90));
+			float x = Position.x + (Math.lengthdir_x(ofs_x * Scale.x, Angle) + Math.lengthdir_x(ofs_y * Scale.y, Angle - 90));
+			float y = Position.y + (Math.lengthdir_y(ofs_x * Scale.x, Angle) + Math.lengthdir_y(ofs_y * Scale.y, Angle - 90));
 
 			return new Vector2(x, y);
 		}
 		public virtual Vector2 getTR()
 		{
 			var size = Texture.getImage(0).texelSize;
-			float ok_x = -Texture.Pivot.x * size.x - Texture.Center.x;
-			float ok_y = -Texture.Pivot.y * size.y - Texture.Center.y;
+			float ofs_x = -Texture.Pivot.x * size.x - Texture.Center.x;
+			float ofs_y = -Texture.Pivot.y * size.y - Texture.Center.y;
 			// The right edge is the left offset plus the texture width.
-			float width = Texture.getImage(0).width + ok_x;
-			int height = Texture.getImage(0).height;
+			float width = Texture.getImage(0).width + ofs_x;
 
-			float x = Position.x + (Math.lengthdir_x(width * Scale.x, Angle) + Math.lengthdir_x(ok_y * Scale.y, Angle - 90));
-			float y = Position.y + (Math.lengthdir_y(width * Scale.x, Angle) + Math.lengthdir_y(ok_y * Scale.y, Angle - 90));
+			float x = Position.x + (Math.lengthdir_x(width * Scale.x, Angle) + Math.lengthdir_x(ofs_y * Scale.y, Angle - 90));
+			float y = Position.y + (Math.lengthdir_y(width * Scale.x, Angle) + Math.lengthdir_y(ofs_y * Scale.y, Angle - 90));
 
 			return new Vector2(x, y);
 		}
 		public virtual Vector2 getBL()
 		{
 			var size = Texture.getImage(0).texelSize;
-			float ok_x = -Texture.Pivot.x * size.x - Texture.Center.x;
-			float ok_y = -Texture.Pivot.y * size.y - Texture.Center.y;
-			int width = Texture.getImage(0).width;
+			float ofs_x = -Texture.Pivot.x * size.x - Texture.Center.x;
+			float ofs_y = -Texture.Pivot.y * size.y - Texture.Center.y;
 			// The bottom edge is the top offset plus the texture height.
-			float height = Texture.getImage(0).height + ok_y;
+			float height = Texture.getImage(0).height + ofs_y;
 
-			float x = Position.x + (Math.lengthdir_x(ok_x * Scale.x, Angle) + Math.lengthdir_x(height * Scale.y, Angle - 90));
-			float y = Position.y + (Math.lengthdir_y(ok_x * Scale.x, Angle) + Math.lengthdir_y(height * Scale.y, Angle - 90));
+			float x = Position.x + (Math.lengthdir_x(ofs_x * Scale.x, Angle) + Math.lengthdir_x(height * Scale.y, Angle - 90));
+			float y = Position.y + (Math.lengthdir_y(ofs_x * Scale.x, Angle) + Math.lengthdir_y(height * Scale.y, Angle - 90));
 
 			return new Vector2(x, y);
 		}
 		public virtual Vector2 getBR()
 		{
 			var size = Texture.getImage(0).texelSize;
-			float ok_x = -Texture.Pivot.x * size.x - Texture.Center.x;
-			float ok_y = -Texture.Pivot.y * size.y - Texture.Center.y;
-			float width = Texture.getImage(0).width + ok_x;
-			float height = Texture.getImage(0).height + ok_y;
+			float ofs_x = -Texture.Pivot.x * size.x - Texture.Center.x;
+			float ofs_y = -Texture.Pivot.y * size.y - Texture.Center.y;
+			float width = Texture.getImage(0).width + ofs_x;
+			float height = Texture.getImage(0).height + ofs_y;
 
 			float x = Position.x + (Math.lengthdir_x(width * Scale.x, Angle) + Math.lengthdir_x(height * Scale.y, Angle - 90));
 			float y = Position.y + (Math.lengthdir_y(width * Scale.x, Angle) + Math.lengthdir_y(height * Scale.y, Angle - 90));
@@ -186,7 +178,7 @@ namespace MelbeFen.Object
 			Mesh = new Mesh();
 
 			// 線分の頂点座標を作る
-			List<Vector3> vetexpos_list = new List<Vector3>();
+			List<Vector3> vertexpos_list = new List<Vector3>();
 			// This builds an 8x8 grid over a unit square from -0.5 to 0.5. Each cell has its own 4
 			// vertices, giving 256 in total, and vertices are not shared.
 			for (int y = 0; y < 8; y++)
@@ -195,28 +187,28 @@ namespace MelbeFen.Object
 				{
 					float pos_x = -0.5f + 0.125f * x;
 					float pos_y = +0.5f - 0.125f * y;
-					vetexpos_list.Add(new Vector3(pos_x, pos_y));
-					vetexpos_list.Add(new Vector3(pos_x, pos_y - 0.125f));
-					vetexpos_list.Add(new Vector3(pos_x + 0.125f, pos_y));
-					vetexpos_list.Add(new Vector3(pos_x + 0.125f, pos_y - 0.125f));
+					vertexpos_list.Add(new Vector3(pos_x, pos_y));
+					vertexpos_list.Add(new Vector3(pos_x, pos_y - 0.125f));
+					vertexpos_list.Add(new Vector3(pos_x + 0.125f, pos_y));
+					vertexpos_list.Add(new Vector3(pos_x + 0.125f, pos_y - 0.125f));
 				}
 			}
-			Mesh.vertices = vetexpos_list.ToArray();
+			Mesh.vertices = vertexpos_list.ToArray();
 
 			//頂点を繋げていく
-			List<int> vetex_list = new List<int>();
+			List<int> triangle_list = new List<int>();
 			int current = 0;
 			for (int y = 0; y < 8; y++)
 			{
 				for (int x = 0; x < 8; x++)
 				{
 					// Each cell becomes two triangles: 0,1,2 and 2,1,3.
-					vetex_list.Add(current + 0); vetex_list.Add(current + 1); vetex_list.Add(current + 2);
-					vetex_list.Add(current + 2); vetex_list.Add(current + 1); vetex_list.Add(current + 3);
+					triangle_list.Add(current + 0); triangle_list.Add(current + 1); triangle_list.Add(current + 2);
+					triangle_list.Add(current + 2); triangle_list.Add(current + 1); triangle_list.Add(current + 3);
 					current += 4;
 				}
 			}
-			Mesh.triangles = vetex_list.ToArray();
+			Mesh.triangles = triangle_list.ToArray();
 
 			List<Vector2> uv_list = new List<Vector2>();
 			for (int y = 0; y < 8; y++)
