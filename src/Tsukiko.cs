@@ -26,7 +26,7 @@ public class Tsukiko : CharaBase
     // public
     //=========================================================
     /// <summary>
-    /// 得頭部のPart番号を返します
+    /// 頭部のPart番号を返します
     /// </summary>
     public override int getHeadIndex()
     {
@@ -34,7 +34,7 @@ public class Tsukiko : CharaBase
     }
 
     /// <summary>
-    /// 得胴体のPart番号を返します
+    /// 胴体のPart番号を返します
     /// </summary>
     public override int getBodyIndex()
     {
@@ -42,7 +42,7 @@ public class Tsukiko : CharaBase
     }
 
     /// <summary>
-    /// 得左腕のPart番号を返します
+    /// 左腕のPart番号を返します
     /// </summary>
     public override int getHandLIndex()
     {
@@ -50,7 +50,7 @@ public class Tsukiko : CharaBase
     }
 
     /// <summary>
-    /// 得右腕のPart番号を返します
+    /// 右腕のPart番号を返します
     /// </summary>
     public override int getHandRIndex()
     {
@@ -58,7 +58,7 @@ public class Tsukiko : CharaBase
     }
 
     /// <summary>
-    /// 得左足のPart番号を返します
+    /// 左足のPart番号を返します
     /// </summary>
     public override int getLegLIndex()
     {
@@ -66,7 +66,7 @@ public class Tsukiko : CharaBase
     }
 
     /// <summary>
-    /// 得右足のPart番号を返します
+    /// 右足のPart番号を返します
     /// </summary>
     public override int getLegRIndex()
     {
@@ -74,7 +74,7 @@ public class Tsukiko : CharaBase
     }
 
     /// <summary>
-    /// 得左脚のPart番号を返します
+    /// 左脚のPart番号を返します
     /// </summary>
     public override int getFootLIndex()
     {
@@ -82,7 +82,7 @@ public class Tsukiko : CharaBase
     }
 
     /// <summary>
-    /// 得右脚のPart番号を返します
+    /// 右脚のPart番号を返します
     /// </summary>
     public override int getFootRIndex()
     {
